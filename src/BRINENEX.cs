@@ -6,7 +6,7 @@ using Sce.PlayStation.HighLevel.GameEngine2D.Base;
 
 namespace RollInTheHole_Vita
 {
-  public class BRINENEXScaleTo : ScaleTo {
+  public class BRINENEXScaleTo : Sce.PlayStation.HighLevel.GameEngine2D.ScaleTo {
     public BRINENEXScaleTo(Vector2 target,float duration, bool isRelative=true) : base(target,duration) {
       // Linear easing replaces the base class's default tween, so scaling runs at constant speed.
       Tween = t => { return Sce.PlayStation.HighLevel.GameEngine2D.Base.Math.Linear(t);};
@@ -34,13 +34,13 @@ namespace RollInTheHole_Vita
 
      } 
   }
-  public class BRINENEXDelayTime : DelayTime {
+  public class BRINENEXDelayTime : Sce.PlayStation.HighLevel.GameEngine2D.DelayTime {
     public BRINENEXDelayTime(float duration) : base(duration) {
 	    this.Duration = duration;
 	  }
   }
   
-  public class BRINENEXSequence : Sequence {
+  public class BRINENEXSequence : Sce.PlayStation.HighLevel.GameEngine2D.Sequence {
     public BRINENEXSequence() : base() {}
     
     /// <summary>

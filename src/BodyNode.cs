@@ -12,6 +12,11 @@ namespace RollInTheHole_Vita
 		
 		public uint _bodyID = 0;
 		
+		/// <summary>
+		/// Pixels per physics unit.
+		/// </summary>
+		protected const float OPENGLSCALE_TRANSLATE = 10;
+		
 		public int objectId_ { get; set; }
 		
 		public enum bn_contact

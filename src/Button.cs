@@ -71,7 +71,7 @@ namespace RollInTheHole_Vita
 				// Gravity is set from the stored direction, scaled by 1.5; e.g. gravity_x=0,
 				// gravity_y=10 gives (0, -15) after the Y flip in setParameters.
 				_gameNode._physicNode.gravity = new Vector2 (1.5f * gravity.X, 1.5f * gravity.Y);
-				glow.StopAllActions();
+				ActionManager.Instance.RemoveAllActionsForTarget(glow);
 				glow.Color = new Vector4(0f, 0f, 0f, 0f);
 				// The lever drops 20 units to show it is pressed; this is only safe because the
 				// button never fires twice.
@@ -107,21 +107,21 @@ namespace RollInTheHole_Vita
  
 				// 90 degrees every 2 seconds, repeated forever, gives a steady 45 degrees per
 				// second on the first gear.
-				RotateBy rotateBy = new RotateBy(new Vector2(global::Sce.PlayStation.HighLevel.GameEngine2D.Base.Math.Deg2Rad(90.0f)), 2.0f);
+				Sce.PlayStation.HighLevel.GameEngine2D.RotateBy rotateBy = new Sce.PlayStation.HighLevel.GameEngine2D.RotateBy(new Vector2(global::Sce.PlayStation.HighLevel.GameEngine2D.Base.Math.Deg2Rad(90.0f)), 2.0f);
 				rotateBy.Tween += new DTween ((float t) => {
 					return global::Sce.PlayStation.HighLevel.GameEngine2D.Base.Math.Linear (t);
 				});
-				RepeatForever repeatForever = new RepeatForever();
+				Sce.PlayStation.HighLevel.GameEngine2D.RepeatForever repeatForever = new Sce.PlayStation.HighLevel.GameEngine2D.RepeatForever();
 				repeatForever.InnerAction = rotateBy;
 				//Krecenie
 				spiner1.RunAction(repeatForever);
-				RepeatForever repeatForever1 = new RepeatForever();
+				Sce.PlayStation.HighLevel.GameEngine2D.RepeatForever repeatForever1 = new Sce.PlayStation.HighLevel.GameEngine2D.RepeatForever();
 
 				// World 3 uses different gear art, so its second gear turns -90 degrees per 5 s
 				// instead of -60, opposite to the first gear.
 				if (_gameNode.worldNumber == 3) 
 				{
-				RotateBy rotateBy1 = new RotateBy(new Vector2(global::Sce.PlayStation.HighLevel.GameEngine2D.Base.Math.Deg2Rad(-90.0f)), 5.0f);
+				Sce.PlayStation.HighLevel.GameEngine2D.RotateBy rotateBy1 = new Sce.PlayStation.HighLevel.GameEngine2D.RotateBy(new Vector2(global::Sce.PlayStation.HighLevel.GameEngine2D.Base.Math.Deg2Rad(-90.0f)), 5.0f);
 				rotateBy1.Tween += new DTween ((float t) => {
 					return global::Sce.PlayStation.HighLevel.GameEngine2D.Base.Math.Linear (t);
 				});
@@ -132,7 +132,7 @@ namespace RollInTheHole_Vita
 				} 
 				else 
 				{
-				RotateBy rotateBy2 = new RotateBy(new Vector2(global::Sce.PlayStation.HighLevel.GameEngine2D.Base.Math.Deg2Rad(-60.0f)), 5.0f);
+				Sce.PlayStation.HighLevel.GameEngine2D.RotateBy rotateBy2 = new Sce.PlayStation.HighLevel.GameEngine2D.RotateBy(new Vector2(global::Sce.PlayStation.HighLevel.GameEngine2D.Base.Math.Deg2Rad(-60.0f)), 5.0f);
 				rotateBy2.Tween += new DTween ((float t) => {
 					return global::Sce.PlayStation.HighLevel.GameEngine2D.Base.Math.Linear (t);
 				});

@@ -10,7 +10,15 @@ namespace RollInTheHole_Vita {
         StarPickup,
         GravityMax,
         GravityMin,
-        Exit
+        Exit,
+        Bounce
+    }
+
+    /// <summary>
+    /// Collision filters of bodies that act on touch.
+    /// </summary>
+    public enum CollisionFilterID {
+        DEATH_ID = 4
     }
 
     internal enum actualEyesState {

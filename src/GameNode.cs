@@ -12,7 +12,6 @@ using Sce.PlayStation.HighLevel.GameEngine2D;
 using Sce.PlayStation.HighLevel.GameEngine2D.Base;
 using Sce.PlayStation.HighLevel.Physics2D;
 using Sce.PlayStation.Core.Audio;
-using Sce.PlayStation.HighLevel.GameEngine2D.ParticleSystem;
 using Math = Sce.PlayStation.HighLevel.GameEngine2D.Base.Math;
 
 
@@ -397,7 +396,7 @@ namespace RollInTheHole_Vita
             HelpContainer.AddChild(tutorialText,100);
             
             // The hint fades out after the delay, whether or not the player has acted.
-            RunAction(BRINENEXSequence.Construct(new BRINENEXDelayTime(10),new CallFunc(fadeOutTutorialsFunc)));
+            RunAction(BRINENEXSequence.Construct(new BRINENEXDelayTime(10),new Sce.PlayStation.HighLevel.GameEngine2D.CallFunc(fadeOutTutorialsFunc)));
         }
 
         public override void Update(float dt)

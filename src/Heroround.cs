@@ -1,4 +1,5 @@
 using System;
+using Math = System.Math;
 using System.Collections.Generic;
 using Sce.PlayStation.Core;
 using Sce.PlayStation.HighLevel.GameEngine2D;
@@ -452,7 +453,7 @@ namespace RollInTheHole_Vita
 			Body.Velocity = new Vector2(0, 0);
 			Body.SetBodyKinematic();
 			
-			RunAction(new MoveTo (pos, 1.5f));
+			RunAction(new Sce.PlayStation.HighLevel.GameEngine2D.MoveTo (pos, 1.5f));
 			
 			//Pivot
 			Pivot = new Vector2(30, 15);

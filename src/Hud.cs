@@ -2,7 +2,6 @@ using System;
 using Sce.PlayStation.Core;
 using Sce.PlayStation.Core.Graphics;
 using Sce.PlayStation.Core.Imaging;
-using Sce.PlayStation.Core.Env;
 using Sce.PlayStation.Core.Input;
 using Sce.PlayStation.HighLevel.GameEngine2D;
 using Sce.PlayStation.HighLevel.GameEngine2D.Base;
@@ -970,7 +969,7 @@ namespace RollInTheHole_Vita
             // the popups and the time counter update for display, so the saved value and the shown
             // value are computed separately.
             int levelScore = 700 * gameNode.Score;
-			int oldScore = (int) Common.tempData.scores[(gameNode.worldNumber - 1) * GameConstants.LEVELS_PER_WORLD + gameNode.levelNumber];
+			int oldScore = (int) Common.tempData.scores[(gameNode.worldNumber - 1) * GameConstants.LEVELS_PER_WORLD + gameNode.levelNumber - 1];
 			
             time = gameNode.Time;
             timeSprCurrentTime = 0;

@@ -1,4 +1,5 @@
 using System;
+using Math = System.Math;
 using Sce.PlayStation.Core;
 using Sce.PlayStation.Core.Environment;
 using Sce.PlayStation.Core.Input;

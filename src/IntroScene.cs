@@ -65,9 +65,9 @@ namespace RollInTheHole_Vita
 			sc1.AddChild (_logo);
 			
 			// After 4 seconds the second logo screen replaces this one.
-			Sequence seqanim = new Sequence ();
-			seqanim.Add (new DelayTime (4f));
-			seqanim.Add (new CallFunc (changeLogo));
+			Sce.PlayStation.HighLevel.GameEngine2D.Sequence seqanim = new Sce.PlayStation.HighLevel.GameEngine2D.Sequence ();
+			seqanim.Add (new Sce.PlayStation.HighLevel.GameEngine2D.DelayTime (4f));
+			seqanim.Add (new Sce.PlayStation.HighLevel.GameEngine2D.CallFunc (changeLogo));
 			
 			_logo.RunAction (seqanim);
 		}
@@ -123,9 +123,9 @@ namespace RollInTheHole_Vita
 			});
 			
 			// The action runs on the new logo sprite, so it only ticks once sc2 is active.
-			Sequence seqanim = new Sequence ();
-			seqanim.Add (new DelayTime (2f));
-			seqanim.Add (new CallFunc (goToMenuScene));
+			Sce.PlayStation.HighLevel.GameEngine2D.Sequence seqanim = new Sce.PlayStation.HighLevel.GameEngine2D.Sequence ();
+			seqanim.Add (new Sce.PlayStation.HighLevel.GameEngine2D.DelayTime (2f));
+			seqanim.Add (new Sce.PlayStation.HighLevel.GameEngine2D.CallFunc (goToMenuScene));
 			
 			_logo.RunAction (seqanim);
 		}

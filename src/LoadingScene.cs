@@ -65,9 +65,9 @@ namespace RollInTheHole_Vita
 
             // changeLogo waits a further 0.02 s before goToMenuScene, so the fade starts after
             // about 0.04 s plus frame timing.
-            Sequence loadingSequence = new Sequence();
-            loadingSequence.Add(new DelayTime(0.02f));
-            loadingSequence.Add(new CallFunc(changeLogo));
+            Sce.PlayStation.HighLevel.GameEngine2D.Sequence loadingSequence = new Sce.PlayStation.HighLevel.GameEngine2D.Sequence();
+            loadingSequence.Add(new Sce.PlayStation.HighLevel.GameEngine2D.DelayTime(0.02f));
+            loadingSequence.Add(new Sce.PlayStation.HighLevel.GameEngine2D.CallFunc(changeLogo));
             RunAction(loadingSequence);
 
             Common.CreateSaveData();
@@ -76,9 +76,9 @@ namespace RollInTheHole_Vita
 
         public void changeLogo()
         {
-            Sequence nextSequence = new Sequence();
-            nextSequence.Add(new DelayTime(0.02f));
-            nextSequence.Add(new CallFunc(goToMenuScene));
+            Sce.PlayStation.HighLevel.GameEngine2D.Sequence nextSequence = new Sce.PlayStation.HighLevel.GameEngine2D.Sequence();
+            nextSequence.Add(new Sce.PlayStation.HighLevel.GameEngine2D.DelayTime(0.02f));
+            nextSequence.Add(new Sce.PlayStation.HighLevel.GameEngine2D.CallFunc(goToMenuScene));
             RunAction(nextSequence);
         }
 

@@ -8,7 +8,6 @@ using Sce.PlayStation.Core.Input;
 
 using Sce.PlayStation.HighLevel.GameEngine2D;
 using Sce.PlayStation.HighLevel.GameEngine2D.Base;
-using Sce.PlayStation.HighLevel.GameEngine2D.Base.Collections;
 
 namespace RollInTheHole_Vita
 {

@@ -53,7 +53,7 @@ namespace RollInTheHole_Vita
 
             // Timed exit; touch and Back call StopAllActions first so this delayed call cannot
             // fire a second transition.
-            RunAction(BRINENEXSequence.Construct(new BRINENEXDelayTime(15.0f), new CallFunc(this.changeScene)));
+            RunAction(BRINENEXSequence.Construct(new BRINENEXDelayTime(15.0f), new Sce.PlayStation.HighLevel.GameEngine2D.CallFunc(this.changeScene)));
             ScheduleUpdate();
         }
 

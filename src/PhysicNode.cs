@@ -1,4 +1,5 @@
 using System;
+using Math = System.Math;
 using Sce.PlayStation.Core;
 using Sce.PlayStation.HighLevel.Physics2D;
 using Sce.PlayStation.HighLevel.GameEngine2D.Base;

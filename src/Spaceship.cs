@@ -330,7 +330,7 @@ namespace RollInTheHole_Vita
 		{
 			base.Update (dt);
 			
-			if ((_gameNode._state == Root.State.GAME) && 
+			if ((_gameNode._state == GameNode.GameState.PLAYING) && 
 				(!Director.Instance.CurrentScene.IsTransitionScene()))
 			{
 				// Keeps the physics engine from putting the body to sleep, since its velocity is
@@ -465,7 +465,7 @@ namespace RollInTheHole_Vita
 		
 		void updateSpeed()
 		{
-			if (_gameNode._state == Root.State.GAME)
+			if (_gameNode._state == GameNode.GameState.PLAYING)
 			{
 				updatingSpeed_ = true;
 				Vector2 newVelocity = Vector2.Zero;

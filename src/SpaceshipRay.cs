@@ -78,7 +78,7 @@ namespace RollInTheHole_Vita
 				pos.Y -= 25;
 				pos.X -= 25;
 				_gameNode.hero.scaleHero(pos);
-				var call = new CallFunc(restart);
+				var call = new Sce.PlayStation.HighLevel.GameEngine2D.CallFunc(restart);
 				// The level restarts one second later, after the suck effect has played.
 				var seq = BRINENEXSequence.Construct(new BRINENEXDelayTime(1.0f), call);
     			RunAction(seq);

@@ -100,19 +100,19 @@ namespace RollInTheHole_Vita
 				Schedule(new DSchedulerFunc(rotateBodies), 0);
 				
 				// Unlocked in play, the gears turn at half the speed set in setParameters.
-				RotateBy rotateBy = new RotateBy (new Vector2(-45.0f), 1.0f);
+				Sce.PlayStation.HighLevel.GameEngine2D.RotateBy rotateBy = new Sce.PlayStation.HighLevel.GameEngine2D.RotateBy (new Vector2(-45.0f), 1.0f);
 				rotateBy.Tween = new DTween ((float t) => {
 					return global::Sce.PlayStation.HighLevel.GameEngine2D.Base.Math.Linear (t);							
 				}); 
-				RepeatForever repeatForever = new RepeatForever();
+				Sce.PlayStation.HighLevel.GameEngine2D.RepeatForever repeatForever = new Sce.PlayStation.HighLevel.GameEngine2D.RepeatForever();
 				repeatForever.InnerAction = rotateBy;
 				cog_.RunAction (repeatForever);
 		
-				RotateBy rotateBy1 = new RotateBy(new Vector2(+45.0f), 1.0f);
+				Sce.PlayStation.HighLevel.GameEngine2D.RotateBy rotateBy1 = new Sce.PlayStation.HighLevel.GameEngine2D.RotateBy(new Vector2(+45.0f), 1.0f);
 				rotateBy1.Tween = new DTween ((float t) => {
 					return global::Sce.PlayStation.HighLevel.GameEngine2D.Base.Math.Linear (t);							
 				}); 
-				RepeatForever repeatForever1 = new RepeatForever();
+				Sce.PlayStation.HighLevel.GameEngine2D.RepeatForever repeatForever1 = new Sce.PlayStation.HighLevel.GameEngine2D.RepeatForever();
 				repeatForever1.InnerAction = rotateBy1;
 				screw_.RunAction (repeatForever1);
 			}
@@ -159,19 +159,19 @@ namespace RollInTheHole_Vita
 				//Krec obracaj nos
 				Schedule(new DSchedulerFunc(rotateBodies), 0);
 				
-				RotateBy rotateBy = new RotateBy (new Vector2(-90.0f), 1.0f);
+				Sce.PlayStation.HighLevel.GameEngine2D.RotateBy rotateBy = new Sce.PlayStation.HighLevel.GameEngine2D.RotateBy (new Vector2(-90.0f), 1.0f);
 				rotateBy.Tween = new DTween ((float t) => {
 					return global::Sce.PlayStation.HighLevel.GameEngine2D.Base.Math.Linear (t);							
 				}); 
-				RepeatForever repeatForever = new RepeatForever();
+				Sce.PlayStation.HighLevel.GameEngine2D.RepeatForever repeatForever = new Sce.PlayStation.HighLevel.GameEngine2D.RepeatForever();
 				repeatForever.InnerAction = rotateBy;
 				cog_.RunAction (repeatForever);
 		
-				RotateBy rotateBy1 = new RotateBy(new Vector2(+90.0f), 1.0f);
+				Sce.PlayStation.HighLevel.GameEngine2D.RotateBy rotateBy1 = new Sce.PlayStation.HighLevel.GameEngine2D.RotateBy(new Vector2(+90.0f), 1.0f);
 				rotateBy1.Tween = new DTween ((float t) => {
 					return global::Sce.PlayStation.HighLevel.GameEngine2D.Base.Math.Linear (t);							
 				}); 
-				RepeatForever repeatForever1 = new RepeatForever();
+				Sce.PlayStation.HighLevel.GameEngine2D.RepeatForever repeatForever1 = new Sce.PlayStation.HighLevel.GameEngine2D.RepeatForever();
 				repeatForever1.InnerAction = rotateBy1;
 				screw_.RunAction (repeatForever1);
 			} else {

@@ -8,7 +8,6 @@ using Sce.PlayStation.Core.Audio;
 using Sce.PlayStation.Core.Imaging;
 using Sce.PlayStation.HighLevel.GameEngine2D;
 using Sce.PlayStation.HighLevel.GameEngine2D.Base;
-using Sce.PlayStation.HighLevel.GameEngine2D.Base.Extensions;
 using Math = Sce.PlayStation.HighLevel.GameEngine2D.Base.Math;
 
 
@@ -175,7 +174,7 @@ namespace RollInTheHole_Vita
 					currentPlanet--;
 					fadeInBackground();
 					if(currentPlanet>=0){
-						_planetsNode.RunAction(new MoveTo(new Vector2(-WIDTH*(currentPlanet),0f),.5f));
+						_planetsNode.RunAction(new Sce.PlayStation.HighLevel.GameEngine2D.MoveTo(new Vector2(-WIDTH*(currentPlanet),0f),.5f));
 					}else{
 						back.Visible=false;
 					}
@@ -224,9 +223,9 @@ namespace RollInTheHole_Vita
 				// A slide takes 0.5 s. When diff is set, the node jumps instantly, but only if
 				// addNumber is nonzero.
 				if (currentPlanet < GameConstants.MAX_WORLDS && !diff) {
-					_planetsNode.RunAction (new MoveTo (new Vector2 (-WIDTH * (currentPlanet), 0f), .5f));
+					_planetsNode.RunAction (new Sce.PlayStation.HighLevel.GameEngine2D.MoveTo (new Vector2 (-WIDTH * (currentPlanet), 0f), .5f));
 				} else if (currentPlanet < GameConstants.MAX_WORLDS && addNumber != 0 && diff) {
-					_planetsNode.RunAction (new MoveTo (new Vector2 (-WIDTH * (currentPlanet), 0f), 0f));
+					_planetsNode.RunAction (new Sce.PlayStation.HighLevel.GameEngine2D.MoveTo (new Vector2 (-WIDTH * (currentPlanet), 0f), 0f));
 				} else {
 					next.Visible = false;
 				}
@@ -338,7 +337,7 @@ namespace RollInTheHole_Vita
 							currentPlanet--;
 							fadeInBackground();
 							if(currentPlanet>=0){
-								_planetsNode.RunAction(new MoveTo(new Vector2(-WIDTH*(currentPlanet),0f),.5f));
+								_planetsNode.RunAction(new Sce.PlayStation.HighLevel.GameEngine2D.MoveTo(new Vector2(-WIDTH*(currentPlanet),0f),.5f));
 							}else{
 								back.Visible=false;
 							}
@@ -883,10 +882,10 @@ namespace RollInTheHole_Vita
 					BRINENEXSequence tween = BRINENEXSequence.Construct (idle,scaleup,scaledown);
 					lockedSpr[currentPlanet].RunAction(tween);
 
-					var rotation = new RotateBy(new Vector2((float)System.Math.PI*2*5),0.16f);
+					var rotation = new Sce.PlayStation.HighLevel.GameEngine2D.RotateBy(new Vector2((float)System.Math.PI*2*5),0.16f);
 					rotation.Tween = t => Math.Linear (t);
 					rotation.IsRelative = true;
-					var repeat = new RepeatForever();
+					var repeat = new Sce.PlayStation.HighLevel.GameEngine2D.RepeatForever();
 					repeat.InnerAction = rotation;
 					var delay = BRINENEXSequence.Construct (new BRINENEXDelayTime(0.7f), new Sce.PlayStation.HighLevel.GameEngine2D.CallFunc (rotateLockON));
 					lockedSpr[currentPlanet].RunAction(delay);

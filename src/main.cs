@@ -311,10 +311,11 @@ public class VideoScene : Scene
     	}
         public VideoScene()
         {
-			// Assumes a BGM player already exists; there is no null check here, unlike the sound
-			// toggle.
-			SoundSystem.BGMPlayer.Stop();
-			SoundSystem.BGMPlayer.Dispose();
+			if (SoundSystem.BGMPlayer != null)
+			{
+				SoundSystem.BGMPlayer.Stop();
+				SoundSystem.BGMPlayer.Dispose();
+			}
 			System.GC.Collect();
 						
 			Bgm bgm = new Bgm(@"/Application/data/sounds/intro -.mp3");
@@ -344,12 +345,12 @@ public class VideoScene : Scene
             AddChild(intro);
 			
 			// Moves left by half the scaled width over 15 seconds.
-			MoveTo movie = new MoveTo(new Vector2(intro.Position.X - intro.Quad.S.X / 2, intro.Position.Y), 15f);
+			Sce.PlayStation.HighLevel.GameEngine2D.MoveTo movie = new Sce.PlayStation.HighLevel.GameEngine2D.MoveTo(new Vector2(intro.Position.X - intro.Quad.S.X / 2, intro.Position.Y), 15f);
             movie.Tween = t => Math.Linear(t);
 			intro.RunAction(movie);
 			// The delay matches the scroll's 15 seconds, so the scene changes when the scroll
 			// finishes.
-			intro.RunAction(BRINENEXSequence.Construct(new DelayTime(15f), new CallFunc(callSceneChange)));
+			intro.RunAction(BRINENEXSequence.Construct(new Sce.PlayStation.HighLevel.GameEngine2D.DelayTime(15f), new Sce.PlayStation.HighLevel.GameEngine2D.CallFunc(callSceneChange)));
 			
             ScheduleUpdate(0);
 		}
