@@ -134,6 +134,7 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D
 			case "tap":
 				Vector2 at = new Vector2(Number(words[1]), Number(words[2]));
 				Finger(at, TouchStatus.Down);
+				Frames(1);
 				Finger(at, TouchStatus.Up);
 				break;
 			case "down":
