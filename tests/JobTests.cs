@@ -83,6 +83,16 @@ namespace RollInTheHole_Vita.Tests
 		}
 
 		[Fact]
+		public void ShouldersSticksAndTiltRollTheBall()
+		{
+			string level = ToLevel(1, 2) + "wait 30\n";
+			Assert.True(HeroX(Run(level + "press R 120\nshow\n", NewSave(unlockedLevels: 2))) > 150);
+			Assert.True(HeroX(Run(level + "stick 1 120\nshow\n", NewSave(unlockedLevels: 2))) > 150);
+			Assert.True(HeroX(Run(level + "tilt 0.1 2\ntilt 0.6 120\nshow\n", NewSave(unlockedLevels: 2, touchOn: 0))) > 150);
+			Assert.True(HeroX(Run(level + "tilt 0.1 2\ntilt 0.2 120\nshow\n", NewSave(unlockedLevels: 2, touchOn: 0))) < 100);
+		}
+
+		[Fact]
 		public void FinishingALevelShowsTheSummaryAndSavesIt()
 		{
 			string output = Run(ToLevel(1, 2) + Roll(true, 200) + "wait 600\nshow\n", NewSave(unlockedLevels: 2));
