@@ -97,18 +97,17 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D
 					continue;
 				if (line == "quit")
 					break;
+				System.Action command;
 				try
 				{
-					RunCommand(line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries));
+					command = ReadCommand(line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries));
 				}
-				catch (FormatException)
+				catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException || e is OverflowException)
 				{
 					Console.Error.WriteLine("cannot read: " + line);
+					continue;
 				}
-				catch (IndexOutOfRangeException)
-				{
-					Console.Error.WriteLine("cannot read: " + line);
-				}
+				command();
 			}
 		}
 
@@ -122,55 +121,57 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D
 			return words.Length > index ? int.Parse(words[index], CultureInfo.InvariantCulture) : 1;
 		}
 
-		private void RunCommand(string[] words)
+		/// <summary>Reads one line of the device script into what it does.</summary>
+		private System.Action ReadCommand(string[] words)
 		{
 			switch (words[0])
 			{
 			case "wait":
 				string n = words[1];
 				int frames = n.EndsWith("s") ? (int)System.Math.Round(Number(n.TrimEnd('s')) * 60) : int.Parse(n, CultureInfo.InvariantCulture);
-				Frames(frames);
-				break;
+				return () => Frames(frames);
 			case "tap":
 				Vector2 at = new Vector2(Number(words[1]), Number(words[2]));
-				Finger(at, TouchStatus.Down);
-				Frames(1);
-				Finger(at, TouchStatus.Up);
-				break;
+				return () =>
+				{
+					Finger(at, TouchStatus.Down);
+					Frames(1);
+					Finger(at, TouchStatus.Up);
+				};
 			case "down":
-				Finger(new Vector2(Number(words[1]), Number(words[2])), TouchStatus.Down);
-				break;
 			case "up":
-				Finger(new Vector2(Number(words[1]), Number(words[2])), TouchStatus.Up);
-				break;
+				Vector2 finger = new Vector2(Number(words[1]), Number(words[2]));
+				TouchStatus status = words[0] == "down" ? TouchStatus.Down : TouchStatus.Up;
+				return () => Finger(finger, status);
 			case "press":
 				GamePadButtons button = (GamePadButtons)Enum.Parse(typeof(GamePadButtons), words[1], true);
-				int held = Count(words, 2);
-				Host.Buttons = button;
-				Frames(held);
-				Host.Buttons = 0;
-				break;
+				return Hold(() => Host.Buttons = button, () => Host.Buttons = 0, Count(words, 2));
 			case "stick":
 				float x = Number(words[1]);
-				int stickFrames = Count(words, 2);
-				Host.StickX = x;
-				Frames(stickFrames);
-				Host.StickX = 0;
-				break;
+				return Hold(() => Host.StickX = x, () => Host.StickX = 0, Count(words, 2));
 			case "tilt":
 				float tilt = Number(words[1]);
-				int tiltFrames = Count(words, 2);
-				Host.TiltX = tilt;
-				Frames(tiltFrames);
-				Host.TiltX = 0;
-				break;
+				return Hold(() => Host.TiltX = tilt, () => Host.TiltX = 0, Count(words, 2));
 			case "show":
-				Host.Print("show:");
-				Show(CurrentScene is TransitionSolidFade ? current : CurrentScene, 0);
-				break;
+				return () =>
+				{
+					Host.Print("show:");
+					Show(current, 0);
+				};
 			default:
 				throw new FormatException();
 			}
+		}
+
+		/// <summary>Sets a device for the given frames, then lets it go.</summary>
+		private System.Action Hold(System.Action set, System.Action release, int frames)
+		{
+			return () =>
+			{
+				set();
+				Frames(frames);
+				release();
+			};
 		}
 
 		/// <summary>One frame with the finger put down, lifted or (while held) moved at a pixel.</summary>
