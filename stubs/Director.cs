@@ -28,7 +28,6 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D
 		private Scene current;
 		private TransitionSolidFade transition;
 		private Vector2? finger;
-		private TouchStatus? fingerEvent;
 
 		public static Director Instance { get { return instance; } }
 
@@ -178,10 +177,8 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D
 		private void Finger(Vector2 at, TouchStatus status)
 		{
 			finger = status == TouchStatus.Up ? (Vector2?)null : at;
-			fingerEvent = status;
 			Host.Touches = new List<TouchData> { Touch(at, status) };
 			Frame();
-			fingerEvent = null;
 		}
 
 		private static TouchData Touch(Vector2 at, TouchStatus status)

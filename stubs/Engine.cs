@@ -123,7 +123,7 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D
 		protected void DebugDrawPivot() { }
 		protected void DebugDrawContentLocalBounds() { }
 
-		public Matrix3 GetTransform()
+		private Matrix3 GetTransform()
 		{
 			float c = (float)System.Math.Cos(angle), s = (float)System.Math.Sin(angle);
 			return new Matrix3(new Vector3(c * Scale.X, s * Scale.X, 0), new Vector3(-s * Scale.Y, c * Scale.Y, 0), new Vector3(Position.X, Position.Y, 1));

@@ -105,6 +105,17 @@ namespace RollInTheHole_Vita.Tests
 		}
 
 		[Fact]
+		public void NoMedalWhenThisLevelsRecordStands()
+		{
+			var save = NewSave(unlockedLevels: 2);
+			save.scores[1] = 99999;
+			string output = Run(ToLevel(1, 2) + Roll(true, 200) + "wait 600\n", save);
+			Assert.Contains("sound: score.wav", output);
+			Assert.DoesNotContain("sound: pucharek -.wav", output);
+			Assert.Equal(99999u, Saved().scores[1]);
+		}
+
+		[Fact]
 		public void SpikesPoisonAndTheRestartButtonRestartTheLevel()
 		{
 			string spikes = Run(ToLevel(1, 10) + Roll(false, 240), NewSave(unlockedLevels: 11));
