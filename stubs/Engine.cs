@@ -214,21 +214,16 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D
 	{
 		public Vector4 Color = Colors.White;
 		public TRS Quad = new TRS(new Bounds2(Vector2.Zero, Vector2.One));
-		private TextureInfo textureInfo;
 
 		public BlendMode BlendMode { get; set; }
 		public bool FlipU { get; set; }
 		public bool FlipV { get; set; }
 
-		public TextureInfo TextureInfo
-		{
-			get { return textureInfo; }
-			set { textureInfo = value; }
-		}
+		public TextureInfo TextureInfo { get; set; }
 
 		public SpriteBase() { }
 
-		public SpriteBase(TextureInfo info) { textureInfo = info; }
+		public SpriteBase(TextureInfo info) { TextureInfo = info; }
 
 		public void CenterSprite() { CenterSprite(new Vector2(0.5f, 0.5f)); }
 

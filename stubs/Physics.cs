@@ -149,7 +149,6 @@ namespace Sce.PlayStation.HighLevel.Physics2D
 	/// <summary>A contact resolved in the last step.</summary>
 	public class SolverPair
 	{
-		internal uint index1, index2;
 		internal float impulse;
 
 		public float GetImpulseNormal() { return impulse; }
@@ -343,7 +342,7 @@ namespace Sce.PlayStation.HighLevel.Physics2D
 			ulong key = ((ulong)Math.Min(i, k) << 32) | (uint)Math.Max(i, k);
 			SolverPair pair;
 			if (!contacts.TryGetValue(key, out pair))
-				contacts[key] = pair = new SolverPair { index1 = (uint)Math.Min(i, k), index2 = (uint)Math.Max(i, k) };
+				contacts[key] = pair = new SolverPair();
 			pair.impulse += jn;
 		}
 
