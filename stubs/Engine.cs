@@ -16,7 +16,7 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D
 	[Flags]
 	public enum DebugFlags { None = 0, DrawTransform = 1, DrawPivot = 2, DrawContentLocalBounds = 4 }
 
-	public class Node : IDisposable
+	public class Node
 	{
 		internal class ScheduleEntry
 		{
@@ -114,7 +114,6 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D
 		public virtual void Update(float dt) { }
 		public virtual void Draw() { }
 		public virtual void DrawHierarchy() { }
-		public virtual void Dispose() { }
 		public void RegisterDisposeOnExitRecursive() { }
 
 		protected void PushTransform() { }

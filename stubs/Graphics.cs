@@ -6,11 +6,11 @@ using System.IO;
 
 namespace Sce.PlayStation.Core.Graphics
 {
-	public enum PixelFormat { None, Rgba }
-	public enum TextureFilterMode { Nearest, Linear, Disabled }
-	public enum VertexFormat { None, Float2, Float3, Float4 }
-	public enum DrawMode { Points, Lines, LineStrip, Triangles, TriangleStrip, TriangleFan }
-	public enum BlendFuncMode { Add, Subtract, ReverseSubtract }
+	public enum PixelFormat { Rgba }
+	public enum TextureFilterMode { Linear }
+	public enum VertexFormat { Float2 }
+	public enum DrawMode { Points, Lines, LineStrip }
+	public enum BlendFuncMode { Add }
 
 	public struct ImageRect
 	{
@@ -45,7 +45,7 @@ namespace Sce.PlayStation.Core.Graphics
 		public void SetVertices(int stream, float[] data) { }
 	}
 
-	public class Texture2D : IDisposable
+	public class Texture2D
 	{
 		public int Width { get; private set; }
 		public int Height { get; private set; }
@@ -69,7 +69,6 @@ namespace Sce.PlayStation.Core.Graphics
 		}
 
 		public void SetPixels(int mipLevel, byte[] pixels) { }
-		public void Dispose() { }
 
 		/// <summary>On the handheld the working folder is "/", so "Application/..." means "/Application/...".</summary>
 		internal static string ResolvePath(string path)
@@ -81,7 +80,7 @@ namespace Sce.PlayStation.Core.Graphics
 
 namespace Sce.PlayStation.Core.Imaging
 {
-	public enum ImageMode { Rgba, A }
+	public enum ImageMode { Rgba }
 	public enum FontAlias { System }
 	public enum FontStyle { Regular, Bold, Italic }
 

@@ -35,7 +35,7 @@ namespace Sce.PlayStation.Core
 
 namespace Sce.PlayStation.Core.Input
 {
-	public enum TouchStatus { None, Down, Up, Move, Canceled }
+	public enum TouchStatus { None, Down, Up, Move }
 
 	public struct TouchData
 	{
@@ -53,12 +53,7 @@ namespace Sce.PlayStation.Core.Input
 	}
 
 	[Flags]
-	public enum GamePadButtons
-	{
-		Left = 1 << 0, Up = 1 << 1, Right = 1 << 2, Down = 1 << 3,
-		Square = 1 << 4, Triangle = 1 << 5, Circle = 1 << 6, Cross = 1 << 7,
-		Start = 1 << 8, Select = 1 << 9, L = 1 << 10, R = 1 << 11, Enter = 1 << 16, Back = 1 << 17
-	}
+	public enum GamePadButtons { L = 1, R = 2, Back = 4 }
 
 	public struct GamePadData
 	{
@@ -132,7 +127,7 @@ namespace Sce.PlayStation.Core.Audio
 	}
 
 	/// <summary>Prints "sound: FILE" when played; nothing is heard.</summary>
-	public class SoundPlayer : IDisposable
+	public class SoundPlayer
 	{
 		private readonly string file;
 		public bool Loop { get; set; }
@@ -142,7 +137,6 @@ namespace Sce.PlayStation.Core.Audio
 
 		public void Play() { Host.Print("sound: " + file + (Volume == 0 ? " (volume 0)" : "")); }
 		public void Stop() { }
-		public void Dispose() { }
 	}
 }
 
