@@ -42,7 +42,7 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D
 		public float VertexZ { get; set; }
 		public int Order { get; private set; }
 		public Camera2D Camera { get; set; }
-		public bool IsRunning { get; private set; }
+		internal bool IsRunning { get; private set; }
 
 		public Node()
 		{
