@@ -245,10 +245,11 @@ namespace Sce.PlayStation.HighLevel.Physics2D
 				if (b.Moves)
 				{
 					float inertia = b.Inertia;
-					if (b.pinned)
+					PhysicsJoint joint = b.pinned ? FindJoint(b) : null;
+					if (joint != null)
 					{
 						// A hanging body turns back towards level; its motor pushes it.
-						b.AngularVelocity += (FindMotor(b) / inertia - 4 * b.rotation - b.AngularVelocity) * h;
+						b.AngularVelocity += (joint.ImpulseRotMotor / inertia - 4 * b.rotation - b.AngularVelocity) * h;
 					}
 					else
 					{
@@ -259,9 +260,8 @@ namespace Sce.PlayStation.HighLevel.Physics2D
 						b.position += b.velocity * h;
 					}
 					b.rotation += b.AngularVelocity * h;
-					PhysicsJoint limit = FindJoint(b);
-					if (limit != null && limit.angleLim != 0)
-						b.rotation = Math.Min(Math.Max(b.rotation, limit.angleLower), limit.angleUpper);
+					if (joint != null && joint.angleLim != 0)
+						b.rotation = Math.Min(Math.Max(b.rotation, joint.angleLower), joint.angleUpper);
 				}
 				else
 				{
@@ -277,12 +277,6 @@ namespace Sce.PlayStation.HighLevel.Physics2D
 				if (sceneJoints[j] != null && (sceneJoints[j].body1 == b || sceneJoints[j].body2 == b))
 					return sceneJoints[j];
 			return null;
-		}
-
-		private float FindMotor(PhysicsBody b)
-		{
-			PhysicsJoint joint = FindJoint(b);
-			return joint == null ? 0 : joint.ImpulseRotMotor;
 		}
 
 		/// <summary>Pushes the dynamic circle i out of body k and resolves the contact.</summary>
