@@ -195,7 +195,7 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D
 			}
 		}
 
-		/// <summary>Scheduled callbacks, then the engine's actions, then a running fade.</summary>
+		/// <summary>Scheduled callbacks, then the engine's actions; while a fade runs, only the fade advances.</summary>
 		private void Frame()
 		{
 			if (transition == null)

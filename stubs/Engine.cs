@@ -169,6 +169,7 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D
 		{
 			action.Target = this;
 			action.Started = false;
+			action.Stopped = false;
 			Actions.Add(action);
 		}
 
