@@ -66,10 +66,13 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D
 			elapsed += dt;
 			float t = Duration > 0 ? Math.Min(1, elapsed / Duration) : 1;
 			float eased = Tween == null ? t : Tween(t);
-			Vector2 to = IsRelative ? from + TargetValue : TargetValue;
+			Vector2 to = IsRelative ? RelativeEnd(from) : TargetValue;
 			Set(Interpolate(from, to, eased));
 			return t >= 1;
 		}
+
+		/// <summary>Where a relative tween ends: by default the target is added to the start.</summary>
+		protected virtual Vector2 RelativeEnd(Vector2 start) { return start + TargetValue; }
 
 		protected virtual Vector2 Interpolate(Vector2 a, Vector2 b, float t) { return a + (b - a) * t; }
 	}
@@ -90,6 +93,9 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D
 			Get = () => Target.Scale;
 			Set = value => Target.Scale = value;
 		}
+
+		/// <summary>A relative scale is a factor of the start scale.</summary>
+		protected override Vector2 RelativeEnd(Vector2 start) { return start * TargetValue; }
 	}
 
 	/// <summary>Turns to the direction given as a vector.</summary>
