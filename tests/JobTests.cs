@@ -116,13 +116,15 @@ namespace RollInTheHole_Vita.Tests
 		}
 
 		[Fact]
-		public void SpikesPoisonAndTheRestartButtonRestartTheLevel()
+		public void SpikesPoisonTheBeamAndTheRestartButtonRestartTheLevel()
 		{
 			string spikes = Run(ToLevel(1, 10) + Roll(false, 240), NewSave(unlockedLevels: 11));
 			Assert.Contains("sound: player_injury_04.wav", spikes);
 			Assert.Equal(2, Count(spikes, "scene: GameNode"));
 			Assert.Equal(2, Count(Run(ToLevel(1, 11) + Roll(false, 240) + "wait 60\n", NewSave(unlockedLevels: 11)), "scene: GameNode"));
 			Assert.Equal(2, Count(Run(ToLevel(1, 2) + "wait 150\ntap 930 514\nwait 60\n", NewSave(unlockedLevels: 2)), "scene: GameNode"));
+			string ufo = Run(ToLevel(3, 7) + "wait 6s\n", NewSave(openedWorlds: 3, unlockedLevels: 55));
+			InOrder(ufo, "scene: GameNode", "sound: ufo_beam_suck.wav", "scene: GameNode");
 		}
 
 		[Fact]
