@@ -13,7 +13,7 @@ namespace RollInTheHole_Vita
       this.TargetValue = target; 
       this.Duration = duration;
       
-      // When relative, the target is added to the current scale rather than replacing it.
+      // When relative, the target multiplies the current scale (a factor) rather than replacing it.
       IsRelative = isRelative;
       Get = () => Target.Scale;
       Set = value => Target.Scale = value;
