@@ -45,8 +45,8 @@ namespace RollInTheHole_Vita
 		
 		public override void Update (float t)
 		{
-			_tempAngle = _startAngle + _angle * t;
-			Target.Rotation = Sce.PlayStation.HighLevel.GameEngine2D.Base.Math.LerpUnitVectors(_startAngle, _tempAngle, t);
+			_tempAngle = _startAngle + _angle;
+			Target.Rotation = Sce.PlayStation.HighLevel.GameEngine2D.Base.Math.LerpUnitVectors(_startAngle, _tempAngle.Normalize(), t);
 		}
 	}
 	/// <summary>
@@ -245,7 +245,7 @@ namespace RollInTheHole_Vita
 			throw new System.InvalidOperationException("Can't reverse a " + this.ToString());
 		}
 		
-		public void update(float t)
+		public override void Update(float t)
 		{
 		    other.Update((float)(t == 0 ? 0 : System.Math.Pow(2, 10 * (t / 1 - 1)) - 1 * 0.001f));
 		}
@@ -270,9 +270,9 @@ namespace RollInTheHole_Vita
 			throw new System.InvalidOperationException("Can't reverse a " + this.ToString());
 		}
 		
-		public void update(float t)
+		public override void Update(float t)
 		{
-		    other.Update((float)(t == 1 ? 1 : System.Math.Pow(2, -10 * t) + 1));
+		    other.Update((float)(t == 1 ? 1 : -System.Math.Pow(2, -10 * t) + 1));
 		}
 		
 		public IntervalAction reverse()
@@ -295,7 +295,7 @@ namespace RollInTheHole_Vita
 			throw new System.InvalidOperationException("Can't reverse a " + this.ToString());
 		}
 		
-		public void update( float t)
+		public override void Update( float t)
 		{
 			other.Update(-1 * (float)System.Math.Cos(t * (float)System.Math.PI / 2.0f) + 1);
 		}

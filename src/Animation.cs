@@ -80,8 +80,8 @@ namespace RollInTheHole_Vita
 			frameStep = 1.0f / frames.Count;
 			actualFrame = 0;
 			// An empty list makes frameStep infinite and makes this index throw.
-			frames[actualFrame].Visible = true;
 			frames[frames.Count - 1].Visible = false;
+			frames[actualFrame].Visible = true;
 		}
 		
 		public override void Update (float t)

@@ -54,7 +54,7 @@ namespace RollInTheHole_Vita
 
         public override Action Clone()
         {
-            MoveBy a = new MoveBy(Duration, _endPosition);
+            MoveTo a = new MoveTo(Duration, _endPosition);
             a._delta = _delta;
             return a;
         }
@@ -133,13 +133,13 @@ namespace RollInTheHole_Vita
 
         public override Action Clone()
         {
-            MoveBy a = new MoveBy(Duration, _delta);
+            MoveBy2 a = new MoveBy2(Duration, _delta);
             return a;
         }
 
         public override Action Reverse()
         {
-            return new MoveBy(Duration, new Vector2(-_delta.X, -_delta.Y));
+            return new MoveBy2(Duration, new Vector2(-_delta.X, -_delta.Y));
         }
         #endregion
 

@@ -6,8 +6,8 @@ using Sce.PlayStation.HighLevel.GameEngine2D.Base;
 namespace RollInTheHole_Vita
 {
     /// <summary>
-    /// Angles are direction vectors. Start subtracts the start vector, and each Update rotates by
-    /// the difference's angle times t relative to the current rotation.
+    /// Angles are direction vectors. Start turns the constructor angle back by the start angle,
+    /// and each Update rotates by that difference's angle times t from the start rotation.
     /// </summary>
     public class RotateTo2 : IntervalAction
     {
@@ -41,7 +41,7 @@ namespace RollInTheHole_Vita
         {
             base.Start();
             _startAngle = Target.Rotation;
-            _angle -= _startAngle;
+            _angle = new Vector2(_originalAngle.X * _startAngle.X + _originalAngle.Y * _startAngle.Y, _originalAngle.Y * _startAngle.X - _originalAngle.X * _startAngle.Y);
         }
 
         #endregion
@@ -50,6 +50,7 @@ namespace RollInTheHole_Vita
 
         public override void Update(float t)
         {
+            Target.Rotation = _startAngle;
             Target.Rotate(_angle.Angle() * t);
         }
 

@@ -124,6 +124,47 @@ namespace RollInTheHole_Vita.Tests
 		}
 
 		[Fact]
+		public void EasedActionsFollowTheirCurves()
+		{
+			IntervalAction[] eased = { new EaseExponentialIn(new ScaleTo(1, 2)), new EaseExponentialOut(new ScaleTo(1, 2)), new EaseSineIn(new ScaleTo(1, 2)) };
+			SpriteUV[] targets = { new SpriteUV(), new SpriteUV(), new SpriteUV() };
+			for (int i = 0; i < 3; i++)
+				ActionManager.Instance.AddAction(eased[i], targets[i]);
+			Tick(0.5f, 1);
+			Assert.Equal(1.03f, targets[0].Scale.X, 2);
+			Assert.Equal(1.97f, targets[1].Scale.X, 2);
+			Assert.Equal(1.29f, targets[2].Scale.X, 2);
+			Tick(0.5f, 1);
+			Assert.All(targets, t => Assert.Equal(2, t.Scale.X, 2));
+		}
+
+		[Fact]
+		public void AClonedMoveGoesToTheEndPoint()
+		{
+			MoveTo move = new MoveTo(1, new Vector2(10, 20));
+			target.Position = new Vector2(4, 4);
+			ActionManager.Instance.AddAction(move.Clone(), target);
+			Tick(1, 1);
+			Assert.Equal(new Vector2(10, 20), target.Position);
+		}
+
+		[Fact]
+		public void RotationsTurnEvenlyAndEndOnTheirTarget()
+		{
+			ActionManager.Instance.AddAction(new Repeat(new RotateTo2(1, new Vector2(0, 1)), 2), target);
+			Tick(0.5f, 1);
+			Assert.Equal(System.Math.PI / 4, target.Angle, 3);
+			Tick(0.5f, 3);
+			Assert.Equal(System.Math.PI / 2, target.Angle, 3);
+			SpriteUV other = new SpriteUV();
+			ActionManager.Instance.AddAction(new RotateBy(1, new Vector2(-1, 1)), other);
+			Tick(0.5f, 1);
+			Assert.Equal(System.Math.PI / 4, other.Angle, 3);
+			Tick(0.5f, 1);
+			Assert.Equal(System.Math.PI / 2, other.Angle, 3);
+		}
+
+		[Fact]
 		public void AParticleBurstSpawnsWithinItsCountAndDiesAfterItsLifetime()
 		{
 			InProcess.Start();
