@@ -133,22 +133,20 @@ namespace RollInTheHole_Vita
 				pos.Y += Position.Y + m_parent.Position.Y;
 				
 				// A click fires on release inside the bounds, not on press.
-				if (touch.Status == TouchStatus.Up) {
+				if (touch.Status == TouchStatus.Up && point.X >= pos.X - (size.X * 0.5f) && point.X <= pos.X + (size.X * 0.5f) && point.Y >= pos.Y - (size.Y * 0.5f) && point.Y <= pos.Y + (size.Y * 0.5f)) {
 			
 					//Coordinates 
-					if (point.X >= pos.X - (size.X * 0.5f) && point.X <= pos.X + (size.X * 0.5f) && point.Y >= pos.Y - (size.Y * 0.5f) && point.Y <= pos.Y + (size.Y * 0.5f)) {
-						//has been clicked
-						_buttonState = ButtonState.MouseDown;
-						
-						OnClicked (EventArgs.Empty);
-						// Buttons whose file name contains "btn-" and hidden buttons play no click
-						// sound.
-						if(Visible && !fileName.Contains("btn-")){
-						SoundSystem.PlaySound ("menu_clik", 1, false);
-						}
-						OnMouseLeave (EventArgs.Empty);
-						
+					//has been clicked
+					_buttonState = ButtonState.MouseDown;
+					
+					OnClicked (EventArgs.Empty);
+					// Buttons whose file name contains "btn-" and hidden buttons play no click
+					// sound.
+					if(Visible && !fileName.Contains("btn-")){
+					SoundSystem.PlaySound ("menu_clik", 1, false);
 					}
+					OnMouseLeave (EventArgs.Empty);
+					
 				}				
 				else if (touch.Status == TouchStatus.Down) {
 					if (point.X >= pos.X - (size.X * 0.5f) && point.X <= pos.X + (size.X * 0.5f) && point.Y >= pos.Y - (size.Y * 0.5f) && point.Y <= pos.Y + (size.Y * 0.5f)) {
@@ -162,8 +160,7 @@ namespace RollInTheHole_Vita
 				} else {
 					if ((_buttonState == ButtonState.MouseDown) || (_buttonState == ButtonState.MouseOver)) {
 
-						// This branch only runs when the status is neither Up nor Down, so this
-						// check never passes.
+						// A release outside the bounds lands here and lets the press go unclicked.
 						if (touch.Status == TouchStatus.Up) {
 							_buttonState = ButtonState.MouseLeave;
 							OnMouseLeave (EventArgs.Empty);

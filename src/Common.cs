@@ -133,7 +133,7 @@ namespace RollInTheHole_Vita
 			
 			// Finishing level 25 or 49 opens world 2 or 3. These numbers are not derived from
 			// LEVELS_PER_WORLD.
-			if(level == 25)
+			if(level == 25 && tempData.openedWorlds < 2)
 				tempData.openedWorlds = 2;
 			else if(level == 49)
 				tempData.openedWorlds = 3;

@@ -106,6 +106,8 @@ namespace RollInTheHole_Vita
             }
             Font newFont = new Font("/Application/data/Fonts/Dion.ttf", 40, FontStyle.Regular);
 		    FontMap newFontMap = new FontMap(newFont, Strings.charset,512);
+            newFontMap.Dispose();
+            newFont.Dispose();
             Common.CreateSaveData();
             saveData = Common.LoadData();
             

@@ -709,6 +709,8 @@ namespace RollInTheHole_Vita
 				
 				sprite.RemoveAllChildren(true);
 				RemoveChild(sprite, true);
+				// Each pause makes a new full-screen dimmer, so this one is released here.
+				sprite.TextureInfo.Dispose();
 				
 				// Music is brought back up only when sound is not muted.
 				if (SoundSystem.isMute == false) {
@@ -758,6 +760,9 @@ namespace RollInTheHole_Vita
             SpriteUV buttonSprite3 = SpriteLoader.Create("level_select");
             buttonSprite3.CenterSprite();
             button3.AddChild(buttonSprite3);
+			
+			// The menu's own icons, so the tutorial's fields keep pointing at the tutorial's.
+			SpriteUV touchSprite = null, tiltSprite = null;
 			
 			
 			
@@ -1142,12 +1147,11 @@ namespace RollInTheHole_Vita
 
             summaryText.Text = Strings.StringsCache["Ice_Bonus"];
 			
-			// These labels are re-centred by adding back the old half-width, changing the text,
-			// and then subtracting the half-width. The width taken is summaryText's, so
-			// summaryText2 moves with the heading.
-			summaryText2.Position += new PVector2 (summaryText.GetlContentLocalBounds().Size.X/2, 0f);
+			// The value label is re-centred by adding back its old half-width, changing the
+			// text, and then subtracting the new half-width.
+			summaryText2.Position += new PVector2 (summaryText2.GetlContentLocalBounds().Size.X/2, 0f);
 			summaryText2.Text = 700 * (levelN + 1) + "";
-			summaryText2.Position -= new PVector2 (summaryText.GetlContentLocalBounds().Size.X/2, 0f);
+			summaryText2.Position -= new PVector2 (summaryText2.GetlContentLocalBounds().Size.X/2, 0f);
 			
 			// Sets the field to the star bonus so far. After the last star this equals 700 *
 			// Score, the base that summaryTime adds the time bonus to.
@@ -1168,9 +1172,9 @@ namespace RollInTheHole_Vita
 				summaryText.Text = Strings.StringsCache["Final_Score"];
 				summaryText.Position -= new PVector2 (summaryText.GetlContentLocalBounds().Size.X/2, 0f);
 				
-				summaryText2.Position += new PVector2 (summaryText.GetlContentLocalBounds().Size.X/2, 0f);
+				summaryText2.Position += new PVector2 (summaryText2.GetlContentLocalBounds().Size.X/2, 0f);
 				summaryText2.Text = levelScore + "";
-				summaryText2.Position -= new PVector2 (summaryText.GetlContentLocalBounds().Size.X/2, 0f);
+				summaryText2.Position -= new PVector2 (summaryText2.GetlContentLocalBounds().Size.X/2, 0f);
 				
 				// The medal exists only when the new score beat the stored one, and it pops 1
 				// after the final score appears.
@@ -1188,9 +1192,9 @@ namespace RollInTheHole_Vita
 				summaryText.Text = Strings.StringsCache["Time_Bonus"];
 				summaryText.Position -= new PVector2 (summaryText.GetlContentLocalBounds().Size.X/2, 0f);
 				
-				summaryText2.Position += new PVector2 (summaryText.GetlContentLocalBounds().Size.X/2, 0f);
+				summaryText2.Position += new PVector2 (summaryText2.GetlContentLocalBounds().Size.X/2, 0f);
 				summaryText2.Text = levelScore + "";
-				summaryText2.Position -= new PVector2 (summaryText.GetlContentLocalBounds().Size.X/2, 0f);
+				summaryText2.Position -= new PVector2 (summaryText2.GetlContentLocalBounds().Size.X/2, 0f);
 				
 				CallFuncN myActionTimeSummary = new CallFuncN(this.summaryTime);
 				// Each call queues the next one 0.5 later, so there are about 20 ticks. The chain

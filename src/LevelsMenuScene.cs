@@ -23,11 +23,21 @@ namespace RollInTheHole_Vita
 		static DTween bl;
 		static DTween bm;
 		
+		Font font;
+		FontMap fontMap;
 		
 		public override void OnEnter ()
 		{
 			base.OnEnter ();
 			RegisterDisposeOnExitRecursive();
+		}
+		
+		public override void OnExit ()
+		{
+			base.OnExit ();
+			// The level numbers' font is made anew on each visit, so it goes with the scene.
+			fontMap.Dispose ();
+			font.Dispose ();
 		}
 		
 		
@@ -168,8 +178,8 @@ namespace RollInTheHole_Vita
 			int row = 2;
 			int col = 4;
 			
-			Font font = new Font ("/Application/data/Fonts/Dion.ttf", 40, FontStyle.Bold);
-			FontMap fontMap = new FontMap (font, 512);
+			font = new Font ("/Application/data/Fonts/Dion.ttf", 40, FontStyle.Bold);
+			fontMap = new FontMap (font, 512);
 			
 			for (int i = 0; i < GameConstants.LEVELS_PER_WORLD; i++) {
 				// Scores are stored flat across all worlds, indexed by (world - 1) *

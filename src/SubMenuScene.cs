@@ -47,6 +47,7 @@ namespace RollInTheHole_Vita
 
 		public BRINENEXButton[] lockedSpr;
 		private bool lockButton = false;
+		private List<FontMap> fontMaps = new List<FontMap> ();
 		 
 		public override void OnEnter ()
 		{
@@ -55,6 +56,14 @@ namespace RollInTheHole_Vita
 			// frees the sprites created here.
 			this.RegisterDisposeOnExitRecursive ();
 
+		}
+
+		public override void OnExit ()
+		{
+			base.OnExit ();
+			// The font maps are made anew on each visit, so they go with the scene.
+			foreach (FontMap fontMap in fontMaps)
+				fontMap.Dispose ();
 		}
 		int i = 1;
 
@@ -67,9 +76,9 @@ namespace RollInTheHole_Vita
 			SpriteLoader._infos.Remove ("renridex");
 			GC.Collect ();
 
-			// The existing player is stopped and disposed before the new one is created only when
-			// entering on the third world. Either branch restarts the menu music only if it is not
-			// already playing, and the mute setting decides the volume.
+			// The existing player is stopped and disposed before the new one is created. Either
+			// branch restarts the menu music only if it is not already playing, and the mute
+			// setting decides the volume.
 			if (planet == 2 && !SoundSystem.currentBGM.Contains ("lost_lollipop_03")) {
 				if (SoundSystem.BGMPlayer != null) {
 					SoundSystem.BGMPlayer.Stop ();
@@ -88,6 +97,10 @@ namespace RollInTheHole_Vita
 				}
 				SoundSystem.BGMPlayer.Play();
 			} else if (!SoundSystem.currentBGM.Contains ("lost_lollipop_03")) {
+				if (SoundSystem.BGMPlayer != null) {
+					SoundSystem.BGMPlayer.Stop ();
+					SoundSystem.BGMPlayer.Dispose ();
+				}
 				var bgm = new Bgm("/Application/data/sounds/lost_lollipop_03.mp3");
 				SoundSystem.BGMPlayer = bgm.CreatePlayer ();
 				SoundSystem.BGMPlayer.Loop = true;
@@ -111,6 +124,7 @@ namespace RollInTheHole_Vita
 				FontMap kanjiFont = new FontMap (new Sce.PlayStation.Core.Imaging.Font ("/Application/data/Fonts/Dion.ttf", 50, FontStyle.Regular), Strings.charset, 512);
 				 kanjiFontMap = kanjiFont;
 			}
+			fontMaps.Add (kanjiFontMap);
 			starsLabel = new Label ();
 			starsLabel.FontMap = kanjiFontMap;
 			starsLabel.Position = new Vector2 (WIDTH / 2f, 20f); 
@@ -441,6 +455,7 @@ namespace RollInTheHole_Vita
 					_planetsNode.AddChild(lockedSpr[i],10);
 					
 					FontMap kanjiFont = new FontMap (new Sce.PlayStation.Core.Imaging.Font("/Application/data/Fonts/Dion.ttf", 40, FontStyle.Regular), Strings.charset, 512 );
+					fontMaps.Add (kanjiFont);
 					
 					Label topTextLabel = new Label ();
 					topTextLabel.FontMap = kanjiFont;

@@ -96,16 +96,19 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D.Base
 	}
 
 	/// <summary>Glyphs are never rasterized; only the font size is kept, for measuring labels.</summary>
-	public class FontMap
+	public class FontMap : IDisposable
 	{
 		public Font Font { get; private set; }
 		public int CharPixelHeight { get; private set; }
 
 		public FontMap(Font font, string charset, int size) { Font = font; CharPixelHeight = font.Size; }
 		public FontMap(Font font, int size) { Font = font; CharPixelHeight = font.Size; }
+
+		/// <summary>No glyph texture is held, so nothing is released.</summary>
+		public void Dispose() { }
 	}
 
-	public class TextureInfo
+	public class TextureInfo : IDisposable
 	{
 		public Texture2D Texture { get; set; }
 
@@ -117,6 +120,9 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D.Base
 		{
 			get { return Texture == null ? Vector2.Zero : new Vector2(Texture.Width, Texture.Height); }
 		}
+
+		/// <summary>No pixels are held, so nothing is released.</summary>
+		public void Dispose() { }
 	}
 
 	/// <summary>Keeps the emitter and simulation settings; no particle is simulated or drawn.</summary>

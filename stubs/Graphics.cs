@@ -1,6 +1,7 @@
 // Stand-in for the handheld SDK's graphics and imaging types. Nothing is rendered: drawing
 // calls are accepted and do nothing. A texture loaded from a file reads only the PNG's width and
-// height from its header (the file must exist); fonts and shaders never open their files.
+// height from its header (the file must exist); fonts and shaders never open their files. Nothing
+// holds graphics memory, so Dispose releases nothing.
 using System;
 using System.IO;
 
@@ -122,10 +123,12 @@ namespace Sce.PlayStation.Core.Imaging
 	}
 
 	/// <summary>Never opens its file; only the size is kept, for measuring text.</summary>
-	public class Font
+	public class Font : IDisposable
 	{
 		public int Size { get; private set; }
 		public Font(string path, int size, FontStyle style) { Size = size; }
 		public Font(FontAlias alias, int size, FontStyle style) { Size = size; }
+
+		public void Dispose() { }
 	}
 }

@@ -156,9 +156,10 @@ namespace RollInTheHole_Vita.Tests
 			Assert.Contains("music: stop", After(output, "scene: SettingsScene"));
 			Assert.Equal(0u, Saved().musicOn);
 			Assert.Equal(0u, Saved().touchOn);
-			string again = Run(ToMenu + "tap 480 142\nwait 60\ntap 220 292\nwait 10\n", Saved());
+			string again = Run(ToMenu + "tap 480 142\nwait 60\ntap 220 292\nwait 10\npress Back\nwait 60\ntap 480 242\nwait 60\n", Saved());
 			Assert.DoesNotContain("music: play", After(again, "scene: MenuScene").Replace("music: play lost_lollipop_03.mp3", "on"));
 			Assert.Contains("music: play lost_lollipop_03.mp3", After(again, "scene: SettingsScene"));
+			InOrder(After(again, "scene: SettingsScene"), "music: play lost_lollipop_03.mp3", "music: stop", "music: play lost_lollipop_03.mp3");
 			Assert.Equal(1u, Saved().musicOn);
 		}
 

@@ -204,6 +204,8 @@ namespace RollInTheHole_Vita.Tests
 			Assert.Equal(2u, Game.Saved().openedWorlds);
 			Common.SaveScoreAndIceOnLevel(100, 49, 0);
 			Assert.Equal(3u, Game.Saved().openedWorlds);
+			Common.SaveScoreAndIceOnLevel(100, 25, 0);
+			Assert.Equal(3u, Game.Saved().openedWorlds);
 		}
 
 		private static string Level(string config, string body)
@@ -284,8 +286,22 @@ namespace RollInTheHole_Vita.Tests
 			Assert.Equal(0, clicks);
 			touch(510, 272, TouchStatus.Up);
 			Assert.Equal(0, clicks);
+			Assert.Equal(new Vector4(1, 1, 1, 1), button._sprite.Color);
 			touch(500, 290, TouchStatus.Up);
 			Assert.Equal(1, clicks);
+		}
+
+		[Fact]
+		public void TheTutorialToggleMarksTheChosenControl()
+		{
+			File.Delete(Game.SaveFile);
+			GameNode game = new GameNode(1, 1);
+			BRINENEXButton toggle = game._hud.Children.SelectMany(n => n.Children).OfType<BRINENEXButton>().First(b => b.Position.Equals(new Vector2(-100, -200)));
+			BRINENEXButton._touchData = new List<TouchData> { new TouchData { X = 380f / 960 - 0.5f, Y = 0.5f - 72f / 544, Status = TouchStatus.Up } };
+			toggle.Update(1 / 60f);
+			Assert.Equal(Hud.ControlType.TILT, Common.ControlsType());
+			Assert.Equal(new Vector4(1, 1, 1, 1), ((SpriteUV)toggle.Children[2]).Color);
+			Assert.NotEqual(new Vector4(1, 1, 1, 1), ((SpriteUV)toggle.Children[1]).Color);
 		}
 	}
 }
