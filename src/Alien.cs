@@ -267,7 +267,7 @@ namespace RollInTheHole_Vita
                     new Sequence(new UltimateRotateTo(1.5f * durTime, Math.Deg2Rad(0)), 
                         new Sequence(shootBullet0, 
                             new Sequence(new DelayTime(5f * durTime), 
-                                new Sequence(new Spawn(new UltimateRotateTo(1.5f * durTime, -Math.Deg2Rad(-90)),
+                                new Sequence(new Spawn(new UltimateRotateTo(1.5f * durTime, Math.Deg2Rad(-90)),
                                     new Sequence(new MoveBy(1.5f * durTime, new Vector2(0, -10)), hide)), 
                                     new Sequence(new FadeOut(0f * durTime), 
                                         new Sequence(new UltimateRotateTo(0f * durTime, Math.Deg2Rad(90)),

@@ -61,7 +61,7 @@ namespace RollInTheHole_Vita
 			if (movingPlatformId != null) {
 				// Follows the platform: physics units are scaled to pixels, then shifted by half
 				// the viewport to undo the centring done in setParameters.
-				this._sprite.Position = new Vector2 (movingPlatformId.Position.X * OPENGLSCALE_TRANSLATE - movingPlatformDistance.X * OPENGLSCALE_TRANSLATE + Director.Instance.GL.Context.GetViewport().Width / 2, (movingPlatformId.Position.Y + movingPlatformDistance.Y) * OPENGLSCALE_TRANSLATE + Director.Instance.GL.Context.GetViewport().Height / 2);
+				this._sprite.Position = new Vector2 (movingPlatformId.Position.X * OPENGLSCALE_TRANSLATE - movingPlatformDistance.X * OPENGLSCALE_TRANSLATE + Director.Instance.GL.Context.GetViewport().Width / 2, (movingPlatformId.Position.Y - movingPlatformDistance.Y) * OPENGLSCALE_TRANSLATE + Director.Instance.GL.Context.GetViewport().Height / 2);
 			} else {
 				this._sprite.Position = new Vector2 (this.Body.Position.X * OPENGLSCALE_TRANSLATE + Director.Instance.GL.Context.GetViewport().Width / 2, this.Body.Position.Y * OPENGLSCALE_TRANSLATE + Director.Instance.GL.Context.GetViewport().Height / 2);
 			}

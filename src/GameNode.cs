@@ -265,7 +265,7 @@ namespace RollInTheHole_Vita
                  
                    // The actions are attached to the hero's head node, which the ActionManager
                    // uses as their target.
-                   ActionManager.Instance.AddAction(Sequence.Construct(new DelayTime(getRandom() % 10), new CallFuncN(startRocks)), hero.head_);
+                   ActionManager.Instance.AddAction(Sequence.Construct(new DelayTime((getRandom() & int.MaxValue) % 10), new CallFuncN(startRocks)), hero.head_);
                 }
             }
             
@@ -503,7 +503,7 @@ namespace RollInTheHole_Vita
                    // In world 2, clouds get a slight random blue-white tint.
                    cloud.Color = new Vector4((244+color)/255.0f,(244+color)/255.0f,1.0f,245/255.0f);
                 }
-                rand = new Random();
+                rand = Common.Random;
                 float speed = (rand.Next(2)+1)/10f;
                 float speedY = (rand.Next(2)+1)/10f;
                 
@@ -789,13 +789,13 @@ namespace RollInTheHole_Vita
                 rockY = 0 + gameNodeScreen.Position.Y;
             }
             
-            Random rand = new Random();
+            Random rand = Common.Random;
             string rockname = String.Format("rock{0}", (rand.Next() % 6) + 1);
             SpriteUV rock = SpriteLoader.Create(rockname);
             rock.CenterSprite();
             rockBatch.AddChild(rock);
                           
-            rock.Position = new Vector2(getRandom() % window_width,rockY);
+            rock.Position = new Vector2((getRandom() & int.MaxValue) % window_width,rockY);
             MoveTo action = null;
             if(y<0)
                 action = new MoveTo(72 + (rand.Next() % 24),new Vector2(rock.Position.X,-50));

@@ -51,8 +51,8 @@ namespace RollInTheHole_Vita
 				ice.Emit.AngleVar = (float)Math.PI/2.0f;
 				ice.Simulation.GravityDirection = new Vector2 (0.0f, -9.8f);
 				
-				// The timer fires once after 2.5 seconds (the lifespan) and unschedules
-				// everything, including the transform refresh.
+				// The timer fires once after 2.5 seconds (the lifespan), unschedules
+				// everything, including the transform refresh, and hides the burst.
 				ScheduleInterval(stopIt, ice.Emit.LifeSpan, 0);
 				
 			}
@@ -65,6 +65,7 @@ namespace RollInTheHole_Vita
 		{
 			UnscheduleAll();
 			UnscheduleUpdate();
+			Visible = false;
 			
 		}
 		

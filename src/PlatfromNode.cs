@@ -104,7 +104,7 @@ namespace RollInTheHole_Vita
 				// A coin flip picks which end tile comes first; when swapped, both caps are
 				// mirrored with FlipU so the row still reads as one piece.
 				bool reverse = false;
-				Random r = new Random();
+				Random r = Common.Random;
 				if (r.Next (2) == 1) {
 					s1 = str + "1";
 					s2 = str + "4";

@@ -87,8 +87,8 @@ namespace RollInTheHole_Vita
                         else if (size[i] == Enemy.MALPA_BODY_ID)
                         {
 
-                            // start stays set, so this repeats on every frame the enemy stays in
-                            // contact.
+                            // start stays set; scaleEnemy moves the enemy's ID away, so this
+                            // runs once.
                             touchedByEnemy();
 
                             foreach (Node n in this.Parent.Children)

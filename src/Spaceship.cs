@@ -407,8 +407,8 @@ namespace RollInTheHole_Vita
 						
 						showRay();
 					}
-					// Applied every frame, so it overwrites the eased velocity from updateSpeed
-					// and the zero velocity set for one-way ships.
+					// Applied every frame, so it overwrites the eased velocity from updateSpeed;
+					// a one-way ship's speed is zero once it has turned.
 					Body.Velocity = goingForward_? velocity_ : -velocity_;
 				}
 			}
@@ -460,6 +460,8 @@ namespace RollInTheHole_Vita
 			}
 			if (oneWay_) {
 				Body.Velocity = Vector2.Zero;
+				// A one-way ship stays where its first trip ends.
+				velocity_ = Vector2.Zero;
 			}
 		}
 		

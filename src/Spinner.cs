@@ -138,14 +138,14 @@ namespace RollInTheHole_Vita
 			string rot;
 			if (parameters.TryGetValue ("speed", out rot)) {
  				Single.TryParse (rot, NumberStyles.Float, CultureInfo.InvariantCulture, out speed_);
-				// A negative speed turns the bars the other way, so the sprites are mirrored to
-				// match.
-				if(speed_ < 0)
-				{
-					platform1.FlipU = true;
-					platform2.FlipU = true;
- 				}
  			}
+			// A negative speed, the default included, turns the bars the other way, so the
+			// sprites are mirrored to match.
+			if(speed_ < 0)
+			{
+				platform1.FlipU = true;
+				platform2.FlipU = true;
+			}
 			string locked;
 			if (parameters.TryGetValue("locked", out locked))
 			{
@@ -153,9 +153,10 @@ namespace RollInTheHole_Vita
  				// text.
  				locked_ = Convert.ToBoolean(locked);
 			}
-			// Level data that is unlocked starts spinning at once; first stays true, so a later
-			// Update schedules rotateBodies a second time.
+			// Level data that is unlocked starts spinning at once; clearing first keeps Update
+			// from scheduling rotateBodies a second time.
 			if (!locked_) {
+				first = false;
 				//Krec obracaj nos
 				Schedule(new DSchedulerFunc(rotateBodies), 0);
 				

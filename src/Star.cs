@@ -48,7 +48,7 @@ namespace RollInTheHole_Vita
 			
 			this.ScheduleUpdate();
 
-			Random r = new Random();
+			Random r = Common.Random;
 			// Starting bob direction is random, so nearby stars drift out of phase.
 			int d = r.Next(10);
 			if(d%10 < 5)

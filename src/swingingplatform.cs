@@ -153,11 +153,11 @@ namespace RollInTheHole_Vita
 			joint.angleLim = 1;
 			
 			//cc_degrees_to_radians
-			joint.angleLower= PhysicsUtility.GetRadian(-25);
-			joint.angleUpper= PhysicsUtility.GetRadian(25);
+			joint.angleLower= -maxAngle_;
+			joint.angleUpper= maxAngle_;
 			
 			//ImpulseRotMotor
-			joint.ImpulseRotMotor = Body.Inertia * PhysicsUtility.GetRadian(14); 
+			joint.ImpulseRotMotor = Body.Inertia * (goingForward_ ? velocity_ : -velocity_); 
 			
 			_gameNode._physicNode.addJoint(joint);
 			
@@ -179,15 +179,13 @@ namespace RollInTheHole_Vita
 				else {
 					
 					// Converts radians to degrees. Between -5 and 5 degrees the motor keeps its
-					// previous impulse.
+					// previous impulse; past either side it pushes back the other way.
 					float angle = Body.Rotation*57.295776f;
 					if (angle>5) {
-						// Past 5 degrees the motor gets a stronger push than past -5, which makes
-						// the swing asymmetric.
-						joint.ImpulseRotMotor = Body.Inertia * PhysicsUtility.GetRadian(10); 
+						joint.ImpulseRotMotor = -Body.Inertia * velocity_; 
 					}
 					if (angle<-5) { 
-						joint.ImpulseRotMotor = Body.Inertia * PhysicsUtility.GetRadian(1); 
+						joint.ImpulseRotMotor = Body.Inertia * velocity_; 
 					}
 					
 				}

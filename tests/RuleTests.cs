@@ -246,6 +246,77 @@ namespace RollInTheHole_Vita.Tests
 			Assert.Equal(new Vector2(300, 50), game.cameraStart);
 		}
 
+		/// <summary>A device script of single frames that calls back after each one.</summary>
+		private class Frames : TextReader
+		{
+			private int left;
+			private bool started;
+			private readonly System.Action each;
+
+			public Frames(int frames, System.Action each)
+			{
+				left = frames;
+				this.each = each;
+			}
+
+			public override string ReadLine()
+			{
+				if (started)
+					each();
+				started = true;
+				return left-- > 0 ? "wait 1" : null;
+			}
+		}
+
+		/// <summary>Runs the scene in the program's loop for the given frames.</summary>
+		private static void Play(Scene scene, int frames, System.Action each)
+		{
+			Console.SetIn(new Frames(frames, each));
+			Director.Instance.RunWithScene(scene, false);
+		}
+
+		private const string Config = "gravity_x=0,gravity_y=10,camera_w=0,camera_h=0,camera_start_w=0,camera_start_h=0";
+
+		[Fact]
+		public void SpinnersAndSwingingPlatformsTurnAsTheirLevelSettingsSay()
+		{
+			GameNode game = Parse(Level(Config,
+				"<rect x=\"400\" y=\"100\" width=\"64\" height=\"64\" game_data=\"object=spinner,objectParams=speed:-1;locked:false\"/>"
+				+ "<rect x=\"100\" y=\"200\" width=\"128\" height=\"32\" game_data=\"object=swingingplatform,objectParams=platform:grass;velocity:0.3;locked:false\"/>"
+				+ "<rect x=\"600\" y=\"200\" width=\"128\" height=\"32\" game_data=\"object=swingingplatform,objectParams=platform:grass;max_angle:0.05;locked:false\"/>"));
+			Node cross = game.gameNodeScreen.Children.OfType<Spinner>().Single().Children[0].Children[0];
+			Swingingplatform[] swings = game.gameNodeScreen.Children.OfType<Swingingplatform>().ToArray();
+			List<float> free = new List<float>(), held = new List<float>();
+			float turned = 0;
+			Play(game, 600, () =>
+			{
+				free.Add(swings[0].Angle);
+				held.Add(swings[1].Angle);
+				if (free.Count == 60)
+					turned = cross.Angle;
+			});
+			Assert.InRange(turned, -0.53f, -0.47f);
+			Assert.True(free.Min() < 0 && free.Max() > 0);
+			Assert.True(held.Max(System.Math.Abs) <= 0.05f + 1e-5f);
+		}
+
+		[Fact]
+		public void AOneWayShipStopsAfterItsFirstTripAndDecorationsRideTheirPlatform()
+		{
+			GameNode game = Parse(Level(Config,
+				"<path type=\"arc\" cx=\"480\" cy=\"60\" rx=\"20\" ry=\"20\" transform=\"matrix(1,0,0,1,0,0)\" game_data=\"object=spaceship,objectParams=duration:1;translation:230;one_way:true\"/>"
+				+ "<rect x=\"100\" y=\"150\" width=\"160\" height=\"32\" game_data=\"object=movingplatform,objectParams=platform:grass;locked:true;object_id:5\"/>"
+				+ "<rect x=\"150\" y=\"170\" width=\"20\" height=\"20\" game_data=\"object=decoration,objectParams=decoration:ozdobnik_star1.png\"/>"));
+			Spaceship ship = game.gameNodeScreen.Children.OfType<Spaceship>().Single();
+			Decoration decoration = game.gameNodeScreen.Children.OfType<Decoration>().Single();
+			decoration.createJoints();
+			List<float> shipX = new List<float>();
+			Play(game, 150, () => shipX.Add(ship.Position.X));
+			Assert.True(shipX[60] > shipX[0] + 100);
+			Assert.Equal(shipX[100], shipX[149], 1);
+			Assert.Equal(decoration.Body.Position * 10 + new Vector2(480, 272), game.decorationsBatch.Children.Last().Position);
+		}
+
 		[Fact]
 		public void ALevelOptionWithoutAValueIsRejected()
 		{
