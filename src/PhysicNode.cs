@@ -27,10 +27,10 @@ namespace RollInTheHole_Vita
 		
 		public void removeLastBody()
 		{
-			// The body count points one past the last body, so this clears a slot that is already
-			// empty and leaves the last body in place; the shape is treated the same way.
-			sceneBodies[_bodyIndex] = null;
+			// The body count points one past the last body, so it is stepped back before the
+			// last body's slot is cleared; the shape is treated the same way.
 			_bodyIndex--;
+			sceneBodies[_bodyIndex] = null;
 			numBody = (int)_bodyIndex;
 			removeLastShape();
 		}
@@ -38,8 +38,9 @@ namespace RollInTheHole_Vita
 		
 		private void removeLastShape()
 		{
-			sceneShapes[_shapeIndex] = null;
 			_shapeIndex--;
+			sceneShapes[_shapeIndex] = null;
+			vertices[_shapeIndex].Dispose();
 		}
 
 		
@@ -55,11 +56,11 @@ namespace RollInTheHole_Vita
 			{
 				if(sceneShapes[_shapeIndex-1].numVert == 0)
 				{
-					vertices[_shapeIndex-1] = new VertexBuffer(37,VertexFormat.Float2);	
+					vertices[_shapeIndex-1] = new VertexBuffer(37,VertexFormat.Float3);	
 				}
 				else
 				{
-					vertices[_shapeIndex-1] = new VertexBuffer(sceneShapes[_shapeIndex-1].numVert+1,VertexFormat.Float2);	
+					vertices[_shapeIndex-1] = new VertexBuffer(sceneShapes[_shapeIndex-1].numVert+1,VertexFormat.Float3);	
 				}
 				MakeLineListConvex(sceneShapes[_shapeIndex-1], vertices[_shapeIndex-1]);
 			}
@@ -70,16 +71,18 @@ namespace RollInTheHole_Vita
 		{
 			sceneShapes[shapeIndex] = _shape;
 						
-			// As in addShape, buffers for the four built-in shapes are made by the constructor.
-			if (shapeIndex > 4) 
+			// A shape that already has a buffer gets a new one; buffers for the four built-in
+			// shapes are made by the constructor.
+			if (vertices[shapeIndex] != null) 
 			{
+				vertices[shapeIndex].Dispose();
 				if(sceneShapes[shapeIndex].numVert == 0)
 				{
-					vertices[shapeIndex] = new VertexBuffer(37,VertexFormat.Float2);	
+					vertices[shapeIndex] = new VertexBuffer(37,VertexFormat.Float3);	
 				}
 				else
 				{
-					vertices[shapeIndex] = new VertexBuffer(sceneShapes[shapeIndex].numVert+1,VertexFormat.Float2);	
+					vertices[shapeIndex] = new VertexBuffer(sceneShapes[shapeIndex].numVert+1,VertexFormat.Float3);	
 				}
 				MakeLineListConvex(sceneShapes[shapeIndex], vertices[shapeIndex]);
 			}
@@ -139,18 +142,18 @@ namespace RollInTheHole_Vita
 			{
 				if(sceneShapes[i].numVert == 0)
 				{
-					vertices[i] = new VertexBuffer(37,VertexFormat.Float2);	
+					vertices[i] = new VertexBuffer(37,VertexFormat.Float3);	
 				}
 				else
 				{
-					vertices[i] = new VertexBuffer(sceneShapes[i].numVert+1,VertexFormat.Float2);	
+					vertices[i] = new VertexBuffer(sceneShapes[i].numVert+1,VertexFormat.Float3);	
 				}
 				MakeLineListConvex(sceneShapes[i], vertices[i]);
 			}
 			
 			
 			
-			jointVert = new VertexBuffer (2, VertexFormat.Float2);
+			jointVert = new VertexBuffer (2, VertexFormat.Float3);
 			float[] jointVertData = {0,0,0,0,0,0};
 			jointVert.SetVertices (0, jointVertData);
 		}

@@ -58,11 +58,10 @@ namespace RollInTheHole_Vita
 					parseSVGLine(n);
 				}
 				nodeehhh = n;
-				var nodes_g = nodeehhh.Nodes();
+				var nodes_g = nodeehhh.Elements();
 				foreach (var ngg in nodes_g)
 				{
-					// Every direct child is cast to XElement, so a text or comment node directly
-					// under the root throws here.
+					// Only element children are visited; text and comments are skipped.
 					nodeehhh= (XElement)ngg;
 					if (nodeehhh.Name.LocalName == "g") 
 					{
@@ -70,11 +69,10 @@ namespace RollInTheHole_Vita
 						
 						XAttribute p2 = nodeehhh.Attribute(label);
 						
-						// A "g" element without an inkscape:label attribute makes p2 null and
-						// throws.
-						if(p2.Value.Equals("physics:static"))
+						// A "g" element without an inkscape:label attribute is skipped.
+						if(p2 != null && p2.Value.Equals("physics:static"))
 						{
-							parseDataLines(nodeehhh.Nodes());
+							parseDataLines(nodeehhh.Elements());
 						}
 					}
 				}
@@ -89,11 +87,11 @@ namespace RollInTheHole_Vita
 			{
 				if(atr.Name == "width")
 				{
-					screenSize_.X = Convert.ToInt32(atr.Value);
+					float.TryParse(atr.Value, NumberStyles.Float, CultureInfo.InvariantCulture.NumberFormat, out screenSize_.X);
 				}
 				if(atr.Name == "height")
 				{
-					screenSize_.Y = Convert.ToInt32(atr.Value);
+					float.TryParse(atr.Value, NumberStyles.Float, CultureInfo.InvariantCulture.NumberFormat, out screenSize_.Y);
 				}
 				if(atr.Name == "game_config")
 				{
@@ -117,30 +115,30 @@ namespace RollInTheHole_Vita
 						}
 						if(cur_opt[i] == "gravity_x")
 						{
-							gravity_.X = Convert.ToSingle(cur_opt[i+1]);
+							gravity_.X = Convert.ToSingle(cur_opt[i+1], CultureInfo.InvariantCulture);
 							
 						}
 						if(cur_opt[i] == "gravity_y")
 						{
 							// The y gravity is negated, so gravity_y=10 in the file becomes -10
 							// here.
-							gravity_.Y = -Convert.ToSingle(cur_opt[i+1]);
+							gravity_.Y = -Convert.ToSingle(cur_opt[i+1], CultureInfo.InvariantCulture);
 						}
 						if(cur_opt[i] == "camera_h")
 						{
-							cameraBounds_.Y = Convert.ToSingle(cur_opt[i+1]);
+							cameraBounds_.Y = Convert.ToSingle(cur_opt[i+1], CultureInfo.InvariantCulture);
 						}
 						if(cur_opt[i] == "camera_w")
 						{
-							cameraBounds_.X = Convert.ToSingle(cur_opt[i+1]);
+							cameraBounds_.X = Convert.ToSingle(cur_opt[i+1], CultureInfo.InvariantCulture);
 						}
 						if(cur_opt[i] == "camera_start_h")
 						{
-							cameraStartPos_.Y = Convert.ToSingle(cur_opt[i+1]);
+							cameraStartPos_.Y = Convert.ToSingle(cur_opt[i+1], CultureInfo.InvariantCulture);
 						}
 						if(cur_opt[i] == "camera_start_w")
 						{
-							cameraStartPos_.X = Convert.ToSingle(cur_opt[i+1]);
+							cameraStartPos_.X = Convert.ToSingle(cur_opt[i+1], CultureInfo.InvariantCulture);
 						}
 						
 						
@@ -161,15 +159,15 @@ namespace RollInTheHole_Vita
         
 		private void parseDataLines(IEnumerable<XNode> nodes)
 		{
-			// _body is not reset between children, so an element that yields no shape reuses the
-			// previous element's body if it carries game_data.
+			// _body is reset for each child, so an element that yields no shape makes no object.
 			PhysicsBody _body = null;
 			string game_attributes = null;
 			
 			foreach (var hc in nodes)
 			{
-                // Every child is cast to XElement, so a text or comment node in the group throws.
+                // The caller hands in element children only.
                 var child = (XElement)hc;
+				_body = null;
 				if(child.Name.LocalName == "path")
 				{
 					_body = parsePath(child.Attributes());
@@ -428,9 +426,8 @@ namespace RollInTheHole_Vita
 			
 			string transform;
 			
-			// Without a transform attribute this stays all zero, so the center maps to (0,0) and
-			// the radius becomes 0.
-			float[] transformMatrix = new float[6];
+			// Without a transform attribute this stays the identity.
+			float[] transformMatrix = new float[] { 1, 0, 0, 1, 0, 0 };
 			
 			foreach (XAttribute atr in atributes)
             {
@@ -501,12 +498,12 @@ namespace RollInTheHole_Vita
 		
 		private float[] parseTransformAttribs(string atribs)
 		{
-			float[] transform_matrix = new float[6];
-			// Only matrix(a,b,c,d,e,f) is understood; any other transform leaves all six values
-			// zero.
+			float[] transform_matrix = new float[] { 1, 0, 0, 1, 0, 0 };
+			// matrix(a,b,c,d,e,f), translate(x[,y]), scale(x[,y]) and rotate(angle[,cx,cy]) are
+			// understood; any other transform leaves the identity.
+			string[]  Tdata =  atribs.Split(new char[]{'(',',',' ', ')'}, StringSplitOptions.RemoveEmptyEntries) ;
 			if(atribs.StartsWith("matrix"))
 			{
-				string[]  Tdata =  atribs.Split(new char[]{'(',',',' ', ')'}) ;
 				int j=0;
 				foreach (string v in Tdata)
 				{
@@ -514,16 +511,37 @@ namespace RollInTheHole_Vita
 					{
 						if(v!="")
 						{
-							// Because empty tokens are skipped but still counted, extra spaces
-							// shift later values to higher slots, and more than six tokens would
-							// run past the array.
+							// Empty tokens are dropped by the split, so commas followed by
+							// spaces keep every value in its slot.
 							float.TryParse(v, NumberStyles.Float, CultureInfo.InvariantCulture.NumberFormat, out transform_matrix[j-1]);
 						}
 					}
 					j++;
 				}
 				
-			}			
+			}
+			else
+			{
+				float[] v = new float[3];
+				for (int k = 1; k < Tdata.Length && k <= 3; k++)
+					float.TryParse(Tdata[k], NumberStyles.Float, CultureInfo.InvariantCulture.NumberFormat, out v[k-1]);
+				if(atribs.StartsWith("translate"))
+				{
+					transform_matrix[4] = v[0];
+					transform_matrix[5] = v[1];
+				}
+				else if(atribs.StartsWith("scale"))
+				{
+					transform_matrix[0] = v[0];
+					transform_matrix[3] = Tdata.Length > 2 ? v[1] : v[0];
+				}
+				else if(atribs.StartsWith("rotate"))
+				{
+					// A turn about (cx, cy): x' = cx + cos*(x-cx) - sin*(y-cy), and so on.
+					float cos = (float)Math.Cos(v[0] * Math.PI / 180), sin = (float)Math.Sin(v[0] * Math.PI / 180);
+					transform_matrix = new float[] { cos, sin, -sin, cos, v[1] - cos * v[1] + sin * v[2], v[2] - sin * v[1] - cos * v[2] };
+				}
+			}
 			return transform_matrix;
 		}
 

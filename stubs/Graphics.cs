@@ -9,7 +9,7 @@ namespace Sce.PlayStation.Core.Graphics
 {
 	public enum PixelFormat { Rgba }
 	public enum TextureFilterMode { Linear }
-	public enum VertexFormat { Float2 }
+	public enum VertexFormat { Float3 }
 	public enum DrawMode { Points, Lines, LineStrip }
 	public enum BlendFuncMode { Add }
 
@@ -40,10 +40,11 @@ namespace Sce.PlayStation.Core.Graphics
 		public void SetUniformValue(int index, ref Vector3 value) { }
 	}
 
-	public class VertexBuffer
+	public class VertexBuffer : IDisposable
 	{
 		public VertexBuffer(int vertexCount, VertexFormat format) { }
 		public void SetVertices(int stream, float[] data) { }
+		public void Dispose() { }
 	}
 
 	public class Texture2D

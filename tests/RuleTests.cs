@@ -318,6 +318,22 @@ namespace RollInTheHole_Vita.Tests
 		}
 
 		[Fact]
+		public void LevelFilesApplyEachKindOfTransformAndSkipUnlabelledGroups()
+		{
+			GameNode game = Parse(Level(Config,
+				"<path type=\"arc\" cx=\"300\" cy=\"200\" rx=\"14\" ry=\"14\" game_data=\"object=star\"/>"
+				+ "<rect x=\"100\" y=\"300\" width=\"320\" height=\"32\" transform=\"translate(50,20)\" game_data=\"object=platform,objectParams=platform:ice;object_id:8\"/>"
+				+ "<rect x=\"100\" y=\"300\" width=\"320\" height=\"32\" transform=\"rotate(90,100,300)\" game_data=\"object=platform,objectParams=platform:ice;object_id:9\"/>"
+				+ "</g><g><rect x=\"0\" y=\"0\" width=\"10\" height=\"10\"/>"));
+			Assert.IsType<Star>(game.gameNodeScreen.Children.Single(n => n.Position.Equals(new Vector2(300, 344))));
+			Platform[] platforms = game.gameNodeScreen.Children.OfType<Platform>().ToArray();
+			Assert.Equal(new Vector2(150, 224), platforms.Single(p => p.objectId_ == 8).Position);
+			Platform turned = platforms.Single(p => p.objectId_ == 9);
+			Assert.Equal(new Vector2(100, 244), turned.Position);
+			Assert.Equal(-System.Math.PI / 2, turned.Body.Rotation, 3);
+		}
+
+		[Fact]
 		public void ALevelOptionWithoutAValueIsRejected()
 		{
 			Assert.Throws<IndexOutOfRangeException>(() => Parse(Level("gravity_x", "")));
