@@ -150,16 +150,16 @@ namespace RollInTheHole_Vita
                 XDocument doc = XDocument.Parse(text);
                 // Each <data name="..."><value>...</value></data> under the root becomes one pair.
                 // A missing name attribute or value element throws on .Value.
-                IEnumerable<k<string, string>> q = from strings in doc.Root.Elements("data")
-                                                   select new k<string, string>(
+                IEnumerable<KeyValuePair<string, string>> q = from strings in doc.Root.Elements("data")
+                                                   select new KeyValuePair<string, string>(
                                                        strings.Attribute("name").Value,
                                                        strings.Element("value").Value);
                 // A fresh dictionary on every call replaces the earlier contents. A duplicate name
                 // in one file makes Add throw.
                 StringsCache = new Dictionary<string, string>();
-                foreach (k<string, string> i in q)
+                foreach (KeyValuePair<string, string> i in q)
                 {
-                    StringsCache.Add(i.Name, i.Name2);
+                    StringsCache.Add(i.Key, i.Value);
                 }
             }
         }
