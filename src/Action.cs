@@ -116,7 +116,7 @@ namespace RollInTheHole_Vita
 			// Each of _times slices hides the target for its first half and shows it for its
 			// second half. With 4 blinks the slice is 0.25: t = 0.1 hides, t = 0.2 shows, and t =
 			// 1 leaves it hidden. With 0 blinks the slice is infinite and the target stays hidden.
-			float slice = 1.0f / (float)_times;
+			float slice = 1.0f / _times;
 			//Find time of current "blink"
 			float m = t % slice;
 			Target.Visible = (m > slice / 2) ? true : false;
@@ -136,12 +136,11 @@ namespace RollInTheHole_Vita
 		}
 		
 		/// <summary>
-		/// All four channels, alpha included, equal t, since the 255s cancel. The target must be a
-		/// SpriteBase; otherwise the cast gives null and the assignment throws.
+		/// All four channels, alpha included, equal t, since the 255s cancel.
 		/// </summary>
 		public override void Update (float t)
 		{
-			(Target as SpriteBase).Color = new Vector4(255*t/255,255*t/255,255*t/255,255*t/255);
+			Target.Color = new Vector4(255*t/255,255*t/255,255*t/255,255*t/255);
 		}
 		
 		public override Action Reverse ()
@@ -165,7 +164,7 @@ namespace RollInTheHole_Vita
 		/// </summary>
 		public override void Update (float t)
 		{
-			(Target as SpriteBase).Color = new Vector4(1*(1-t),1*(1-t),1*(1-t),1*(1-t));
+			Target.Color = new Vector4(1*(1-t),1*(1-t),1*(1-t),1*(1-t));
 		}
 		
 		public override Action Reverse ()

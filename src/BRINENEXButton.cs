@@ -115,8 +115,8 @@ namespace RollInTheHole_Vita
 				
 				// Touch X and Y run from -0.5 to 0.5 with Y pointing down; this maps them to
 				// pixels with Y pointing up, e.g. X 0 on 960 width gives 480.
-				point.X = ((float)touch.X + 0.5f) * WIDTH;
-				point.Y = HEIGHT - ((float)touch.Y + 0.5f) * HEIGHT;
+				point.X = (touch.X + 0.5f) * WIDTH;
+				point.Y = HEIGHT - (touch.Y + 0.5f) * HEIGHT;
 				
 				Vector2 size = _sprite.Quad.S;
 				Vector2 pos = _sprite.Position;

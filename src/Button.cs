@@ -237,7 +237,7 @@ namespace RollInTheHole_Vita
 			}
 			// Moves the body by 1/20 of the viewport width and 1/21 of its height; e.g. 960x544
 			// moves it by (48, about 25.9).
-			Body.Position = new Vector2 (Body.Position.X - (float)Director.Instance.GL.Context.GetViewport ().Width / 20.0f,Body.Position.Y - (float)Director.Instance.GL.Context.GetViewport ().Height / 21.0f);
+			Body.Position = new Vector2 (Body.Position.X - Director.Instance.GL.Context.GetViewport ().Width / 20.0f,Body.Position.Y - Director.Instance.GL.Context.GetViewport ().Height / 21.0f);
  				
 		}
 	}

@@ -162,7 +162,7 @@ namespace RollInTheHole_Vita
 		
 		public static void SaveControls(Hud.ControlType controls){
 			Console.WriteLine("==SaveControls()==");
-			if((int)controls == (int)Hud.ControlType.TOUCH){
+			if(controls == Hud.ControlType.TOUCH){
 				tempData.touchOn = 1;
 			}
 			else{

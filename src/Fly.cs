@@ -52,7 +52,7 @@ namespace RollInTheHole_Vita
 			Position = new Vector2( size.X /2, size.Y /2);
 			
 			AddChild ( _sprite);
-			(_sprite as SpriteBase).CenterSprite();
+			_sprite.CenterSprite();
 			
 			// Frames 1-2-3-2 make a back-and-forth flap. Each frame shows for 0.75 s of the 3 s
 			// cycle.
@@ -60,16 +60,16 @@ namespace RollInTheHole_Vita
 			
 			_sprites[0] = SpriteLoader.Create("motylek_01");
 			_sprites[0].Visible = false;
-			(_sprites[0] as SpriteUV).CenterSprite();
+			_sprites[0].CenterSprite();
 			_sprites[1]= SpriteLoader.Create("motylek_02");
 			_sprites[1].Visible = false;
-			(_sprites[1] as SpriteUV).CenterSprite();
+			_sprites[1].CenterSprite();
 			_sprites[2]= SpriteLoader.Create("motylek_03");
 			_sprites[2].Visible = false;
-			(_sprites[2] as SpriteUV).CenterSprite();
+			_sprites[2].CenterSprite();
 			_sprites[3]= SpriteLoader.Create("motylek_02");
 			_sprites[3].Visible = false;
-			(_sprites[3] as SpriteUV).CenterSprite();
+			_sprites[3].CenterSprite();
 			
 			
 			AddChild(_sprites[0]);
@@ -125,12 +125,12 @@ namespace RollInTheHole_Vita
 					newVel = newVel.Clamp (-5.0f, 5.0f);
 					if(newVel.X < 0.0f) {
 						foreach(SpriteUV frame in frames) {
-						(frame as SpriteBase).FlipU = false;
+						frame.FlipU = false;
 				    }
 					}
 				    else {
 				    	 foreach(SpriteUV frame in frames) {
-						 (frame as SpriteBase).FlipU = true;
+						 frame.FlipU = true;
 				        }
 				    }
 					Velocity = newVel;

@@ -403,7 +403,7 @@ namespace RollInTheHole_Vita
 				{
 					// oldVelocityY is static and shared by all instances. It only updates while
 					// velocityY is below -0.1.
-					if((float)velocityY < (float)oldVelocityY)
+					if(velocityY < oldVelocityY)
 					{//acceleration
 						
 						if(velocityY > 10f)

@@ -37,7 +37,7 @@ namespace RollInTheHole_Vita
 			this.AddChild (sc1);
 			
 			// A white texture the size of the viewport serves as a solid backdrop behind the logo.
-			var tmpImg = new Image (ImageMode.Rgba, new ImageSize ((int)_width, (int)_height), new ImageColor (0xff, 0xff, 0xff, 0xff));
+			var tmpImg = new Image (ImageMode.Rgba, new ImageSize (_width, _height), new ImageColor (0xff, 0xff, 0xff, 0xff));
 			var tmpTex = new Texture2D (_width, _height, false, PixelFormat.Rgba);
 			tmpTex.SetPixels (0, tmpImg.ToBuffer ());
 			// Pixels are already copied into the texture, so the source image can be released.
@@ -89,7 +89,7 @@ namespace RollInTheHole_Vita
 			sc2 = new Scene ();
 			sc2.Camera.SetViewFromViewport ();
 			
-			var tmpImg = new Image (ImageMode.Rgba, new ImageSize ((int)_width, (int)_height), new ImageColor (0xff, 0xff, 0xff, 0xff));
+			var tmpImg = new Image (ImageMode.Rgba, new ImageSize (_width, _height), new ImageColor (0xff, 0xff, 0xff, 0xff));
 			var tmpTex = new Texture2D (_width, _height, false, PixelFormat.Rgba);
 			tmpTex.SetPixels (0, tmpImg.ToBuffer ());
 			tmpImg.Dispose ();

@@ -33,7 +33,7 @@ namespace RollInTheHole_Vita
 		bg.CenterSprite();
 		// The larger of the two ratios makes the background cover the whole viewport, cropping the
 		// other axis instead of leaving bars.
-		float scale = FMath.Max((float)_width / bg.Quad.X.X, (float)_height / bg.Quad.Y.Y);
+		float scale = FMath.Max(_width / bg.Quad.X.X, _height / bg.Quad.Y.Y);
 		bg.Scale = new Vector2(scale, scale);
 		base.AddChild (bg);
 

@@ -28,7 +28,7 @@ namespace RollInTheHole_Vita
 				this.Body.Sleep = false;
 				uint[] queryContactTriggerResults = new uint[_gameNode._physicNode.numBody];
 
-				int numContacts = _gameNode._physicNode.QueryContactTrigger ((uint)this._bodyID, queryContactTriggerResults);
+				int numContacts = _gameNode._physicNode.QueryContactTrigger (this._bodyID, queryContactTriggerResults);
 
 				if (numContacts >= 1) {
 					for (int i = 0; i < _gameNode._physicNode.numBody; i++) {

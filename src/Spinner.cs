@@ -179,7 +179,7 @@ namespace RollInTheHole_Vita
 				Unschedule(new DSchedulerFunc(rotateBodies));
 
 			}
-   			Body.Position = new Vector2 (Body.Position.X - (float)Director.Instance.GL.Context.GetViewport ().Width / 20.0f,Body.Position.Y - (float)Director.Instance.GL.Context.GetViewport ().Height / 20.0f  + 0.0f);
+   			Body.Position = new Vector2 (Body.Position.X - Director.Instance.GL.Context.GetViewport ().Width / 20.0f,Body.Position.Y - Director.Instance.GL.Context.GetViewport ().Height / 20.0f  + 0.0f);
 			// The bars are moved after the anchor's offset so all three bodies share one centre.
 			body1.Position = Body.Position;
 			body2.Position = Body.Position;

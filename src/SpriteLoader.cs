@@ -108,13 +108,13 @@ namespace RollInTheHole_Vita
 	        {
 	            SpriteUV spriteUV = new SpriteUV();
 	            spriteUV.TextureInfo = info._textureInfo;
-	            spriteUV.Quad.S = new Vector2((float)info._size.X, (float)info._size.Y);
-	            float num = (float)info._textureInfo.TextureSizef.X;
-	            float num2 = (float)info._textureInfo.TextureSizef.Y;
+	            spriteUV.Quad.S = new Vector2(info._size.X, info._size.Y);
+	            float textureWidth = info._textureInfo.TextureSizef.X;
+	            float textureHeight = info._textureInfo.TextureSizef.Y;
 	            // The sheet's y runs downward from the top, while UVs run upward, so V is flipped.
 	            // For example, on a 256-pixel-high texture, a sprite at y=0 with h=64 maps to V
 	            // from (256-64)/256 = 0.75 to 1.0.
-	            spriteUV.UV = new TRS (new Bounds2 (new Vector2 ((float)((double)((float)info._position.X) / (double)num), (float)((num2 - ((float)(info._size.Y + info._position.Y))) / num2)), new Vector2 ((float)((double)(info._position.X + info._size.X) / (double)num), (float)((double)(num2 - (float)info._position.Y) / (double)num2))));
+	            spriteUV.UV = new TRS (new Bounds2 (new Vector2 ((float)((double)((float)info._position.X) / (double)textureWidth), (float)((textureHeight - (info._size.Y + info._position.Y)) / textureHeight)), new Vector2 ((float)((info._position.X + info._size.X) / (double)textureWidth), (float)((double)(textureHeight - info._position.Y) / (double)textureHeight))));
 	            return spriteUV;
 	        }
 	        return null;

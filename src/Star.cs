@@ -77,7 +77,7 @@ namespace RollInTheHole_Vita
 				// The result buffer holds one entry per body, so every body touching the trigger
 				// can be listed.
 				uint[] queryContactTriggerResults = new uint[_gameNode._physicNode.numBody];
-				int numContacts = _gameNode._physicNode.QueryContactTrigger ((uint)this._bodyID, queryContactTriggerResults);
+				int numContacts = _gameNode._physicNode.QueryContactTrigger (this._bodyID, queryContactTriggerResults);
 				if (numContacts >= 1) {
 					for (int i = 0; i < _gameNode._physicNode.numBody; i++) {
 						if (queryContactTriggerResults [i] == Heroround.HEROROUND_BODY_ID) {

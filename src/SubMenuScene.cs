@@ -929,13 +929,13 @@ namespace RollInTheHole_Vita
 					cloudsNode2 [currentPlanet].RunAction (actClouds2);
 					if (currentPlanet == 0) {
 						if (!Director.Instance.CurrentScene.IsTransitionScene ())
-							Director.Instance.ReplaceScene (new TransitionSolidFade ((Scene)(new LevelsMenuScene (1))) { Duration = 0.5f, Tween = (x => Math.Linear (x)) });
+							Director.Instance.ReplaceScene (new TransitionSolidFade (new LevelsMenuScene (1)) { Duration = 0.5f, Tween = (x => Math.Linear (x)) });
 					} else if (currentPlanet == 1) {
 						if (!Director.Instance.CurrentScene.IsTransitionScene ())
-							Director.Instance.ReplaceScene (new TransitionSolidFade ((Scene)(new LevelsMenuScene (2))) { Duration = 0.5f, Tween = (x => Math.Linear (x)) });
+							Director.Instance.ReplaceScene (new TransitionSolidFade (new LevelsMenuScene (2)) { Duration = 0.5f, Tween = (x => Math.Linear (x)) });
 					} else if (currentPlanet == 2) {
 						if (!Director.Instance.CurrentScene.IsTransitionScene ())
-							Director.Instance.ReplaceScene (new TransitionSolidFade ((Scene)(new LevelsMenuScene (3))) { Duration = 0.5f, Tween = (x => Math.Linear (x)) });
+							Director.Instance.ReplaceScene (new TransitionSolidFade (new LevelsMenuScene (3)) { Duration = 0.5f, Tween = (x => Math.Linear (x)) });
 					}
 				};
 			}

@@ -281,9 +281,9 @@ namespace RollInTheHole_Vita
         	base.Update(dt);
 			BRINENEXButton.handleInput();
 			
-			// The cast compares the whole button mask, so this matches only when Back is the sole
-			// button held; Back pressed with any other button does nothing.
-			if ((int)GamePad.GetData(0).Buttons == (int)GamePadButtons.Back)
+			// The comparison takes the whole button mask, so this matches only when Back is the
+			// sole button held; Back pressed with any other button does nothing.
+			if (GamePad.GetData(0).Buttons == GamePadButtons.Back)
 			{
    				if (!Director.Instance.CurrentScene.IsTransitionScene())
 				{
@@ -385,7 +385,7 @@ public class VideoScene : Scene
 				}
 				
 			}
-			if ((int)GamePad.GetData(0).Buttons == (int)GamePadButtons.Back)
+			if (GamePad.GetData(0).Buttons == GamePadButtons.Back)
 			{
    				if (!Director.Instance.CurrentScene.IsTransitionScene())
 				{
