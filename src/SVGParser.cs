@@ -49,7 +49,7 @@ namespace RollInTheHole_Vita
             
 			itemsCount = 0;
 			
-			XElement nodeehhh = null;
+			XElement element = null;
 			
             foreach (var n in nodes)
             {
@@ -57,22 +57,22 @@ namespace RollInTheHole_Vita
 				{
 					parseSVGLine(n);
 				}
-				nodeehhh = n;
-				var nodes_g = nodeehhh.Elements();
-				foreach (var ngg in nodes_g)
+				element = n;
+				var children = element.Elements();
+				foreach (var child in children)
 				{
 					// Only element children are visited; text and comments are skipped.
-					nodeehhh= (XElement)ngg;
-					if (nodeehhh.Name.LocalName == "g") 
+					element = child;
+					if (element.Name.LocalName == "g") 
 					{
 						XName label = System.Xml.Linq.XName.Get("label","http://www.inkscape.org/namespaces/inkscape");
 						
-						XAttribute p2 = nodeehhh.Attribute(label);
+						XAttribute labelAttribute = element.Attribute(label);
 						
 						// A "g" element without an inkscape:label attribute is skipped.
-						if(p2 != null && p2.Value.Equals("physics:static"))
+						if(labelAttribute != null && labelAttribute.Value.Equals("physics:static"))
 						{
-							parseDataLines(nodeehhh.Elements());
+							parseDataLines(element.Elements());
 						}
 					}
 				}
