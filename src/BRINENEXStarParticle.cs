@@ -52,7 +52,6 @@ namespace RollInTheHole_Vita
 		/// </summary>
 		protected override void InitializeParticle(BRINENEXParticle p, Vector2 where)
 		{
-			Random random 			= new Random();
 			
 			//direction
 			Vector2 m_direction		= new Vector2(Common.RandomBetween(-10,+10), Common.RandomBetween(-1,-4));

@@ -122,7 +122,6 @@ namespace RollInTheHole_Vita
 		{
 			
 			string objectId;
-			parameters.TryGetValue("object_id", out objectId);
 			
 			if(parameters.TryGetValue("object_id", out objectId))
 			{

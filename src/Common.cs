@@ -146,17 +146,14 @@ namespace RollInTheHole_Vita
 		
 		public static Common.SavaGameData LoadData(){
 			Console.WriteLine("==LoadData()==");
-			Common.SavaGameData temp = new Common.SavaGameData();
 			// Throws if the file is missing, so callers check DoSaveExist or call CreateSaveData
 			// first.
 			System.IO.Stream file = new System.IO.FileStream(SAVE_FILE, System.IO.FileMode.Open);
 			XmlSerializer serializer = new XmlSerializer(typeof(Common.SavaGameData));
-			temp = (Common.SavaGameData)serializer.Deserialize(file);		
+			tempData = (Common.SavaGameData)serializer.Deserialize(file);		
 			file.Close();
 			
-			tempData = temp;
-			
-			return temp;
+			return tempData;
 
 		}
 		

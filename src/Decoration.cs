@@ -80,8 +80,6 @@ namespace RollInTheHole_Vita
 
 				if (strTab [0] != null) {
 					this._sprite = SpriteLoader.Create (strTab [0]);
-					float width = this.Body.Width.X;
-					float height = this.Body.Width.Y;
 					this._sprite.Position = new Vector2 (this.Body.Position.X * OPENGLSCALE_TRANSLATE, this.Body.Position.Y * OPENGLSCALE_TRANSLATE);
 					this._gameNode.decorationsBatch.AddChild (this._sprite);
 

@@ -163,8 +163,6 @@ namespace RollInTheHole_Vita
             backgroundSprite.RegisterDisposeOnExitRecursive();
             Camera.SetViewFromViewport();
             
-            PhysicsShape NullShape = new PhysicsShape(10);
-            PhysicsBody cameraBody = new PhysicsBody(NullShape,1e37f);
             
             
             _physicNode = new PhysicNode();
@@ -427,13 +425,11 @@ namespace RollInTheHole_Vita
                 
                 // Physics and the level timer only advance while playing and not during a scene
                 // transition.
-                double step = System.Math.Min(dt,0.1);
                 
                 _physicNode.SimDt = dt;
                 _physicNode.Simulate(click_index, gravity, gravity);
                 readInput();
                 handleInput();
-                float angularV = hero.Body.AngularVelocity;
                 
                 
                 
@@ -463,7 +459,6 @@ namespace RollInTheHole_Vita
         
         public void setFriction()
         {
-             float tf = _physicNode.tangentFriction;
             
             if(hero.contactList.Count > 0)
             {

@@ -940,7 +940,6 @@ namespace RollInTheHole_Vita
                     bonus = SpriteLoader.Create("gwiazdka-off");
                     bonus.Color = new PVector4(150.0f / 255, 150.0f / 255, 150.0f / 255, 150.0f / 255);
                 }
-                PVector2 size = new PVector2(WIDTH, HEIGHT);
                 // The stars sit side by side one sprite width apart, starting three widths plus 60
                 // left of the screen centre and one height plus 15 below it. scoreNode is itself
                 // at the centre, so this is an offset from there.

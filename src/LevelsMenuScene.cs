@@ -19,10 +19,6 @@ namespace RollInTheHole_Vita
 		
 		public int _world;
 		
-		static DTween bk;
-		static DTween bl;
-		static DTween bm;
-		
 		Font font;
 		FontMap fontMap;
 		

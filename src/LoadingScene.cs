@@ -30,7 +30,6 @@ namespace RollInTheHole_Vita
         }
         #endregion
 
-        private static DTween fu;
         /// <summary>
         /// Save data is created and loaded right here in the constructor, so it is ready before the
         /// menu scene is shown.

@@ -460,7 +460,6 @@ namespace RollInTheHole_Vita
 			
 			// Affine transforms don't account for shape radii
 			Vector2 rotr = new Vector2(transformMatrix[0], transformMatrix[3]);
-			float rot = (float)Math.Atan2(transformMatrix[2], transformMatrix[0]);
 			
 			// Convert center to physical space so rotations about it do not revolve
 			Vector2 center = convertToBox2dLocal(rotc);

@@ -118,11 +118,9 @@ namespace RollInTheHole_Vita
 
 			FontMap kanjiFontMap;
 			if (Strings.JA_KO_ZH) {
-				FontMap kanjiFont = new FontMap (new Sce.PlayStation.Core.Imaging.Font (FontAlias.System, 50, FontStyle.Regular), Strings.charset, 512);
-				 kanjiFontMap = kanjiFont;
+				kanjiFontMap = new FontMap (new Sce.PlayStation.Core.Imaging.Font (FontAlias.System, 50, FontStyle.Regular), Strings.charset, 512);
 			} else {
-				FontMap kanjiFont = new FontMap (new Sce.PlayStation.Core.Imaging.Font ("/Application/data/Fonts/Dion.ttf", 50, FontStyle.Regular), Strings.charset, 512);
-				 kanjiFontMap = kanjiFont;
+				kanjiFontMap = new FontMap (new Sce.PlayStation.Core.Imaging.Font ("/Application/data/Fonts/Dion.ttf", 50, FontStyle.Regular), Strings.charset, 512);
 			}
 			fontMaps.Add (kanjiFontMap);
 			starsLabel = new Label ();
@@ -268,22 +266,18 @@ namespace RollInTheHole_Vita
 			}
 		}
 		public void fadeOutBackground(){
-			uint i = 0;
 			// Indexing by currentPlanet relies on createPlanets adding exactly one ground node per
 			// world to _background, in world order. Call this before changing currentPlanet to
 			// hide the old world and after it to show the new one.
 			var currentNode = _background.Children [currentPlanet];
 			foreach (SpriteUV child in currentNode.Children) {
 				child.Color=new Vector4(0f,0f,0f,0f);
-				i++;
 			}
 		}
 		public void fadeInBackground(){
-			uint i = 0;
 			var currentNode = _background.Children [currentPlanet];
 			foreach (SpriteUV child in currentNode.Children) {
 				child.Color=new Vector4(1f,1f,1f,1f);
-				i++;
 			}
 		}
 		public void unlockButton(){
@@ -696,58 +690,50 @@ namespace RollInTheHole_Vita
 
 			a--;
 
-			var cloud5 = SpriteLoader.Create("cloud5");
-			clouds[a,0] = cloud5;
+			clouds[a,0] = SpriteLoader.Create("cloud5");
 			clouds[a,0].Position = new Vector2 (186f,-105f);
 			clouds[a,0].CenterSprite ();
 			clouds[a,0].Rotate (-1f);
 			cloudsNode [a].AddChild (clouds[a,0]);
 
-			var cloud6 = SpriteLoader.Create("cloud6");
-			clouds[a,1] = cloud6;
+			clouds[a,1] = SpriteLoader.Create("cloud6");
 			clouds[a,1].Position = new Vector2 (-105f,-204f);
 			clouds[a,1].CenterSprite ();
 			clouds[a,1].Rotate (-1f);
 			cloudsNode [a].AddChild (clouds[a,1]);
 
-			var cloud7 = SpriteLoader.Create("cloud7");
-			clouds[a,2] = cloud7;
+			clouds[a,2] = SpriteLoader.Create("cloud7");
 			clouds[a,2].Position = new Vector2 (-60f,180f);
 			clouds[a,2].CenterSprite ();
 			clouds[a,2].Rotate (-0f);
 			cloudsNode [a].AddChild (clouds[a,2]);
 
-			var cloud8 = SpriteLoader.Create("cloud8");
-			clouds[a,3] = cloud8;
+			clouds[a,3] = SpriteLoader.Create("cloud8");
 			clouds[a,3].Position = new Vector2 (112.5f,195f);
 			clouds[a,3].CenterSprite ();
 			clouds[a,3].Rotate (-1f);
 			cloudsNode [a].AddChild (clouds[a,3]);
 
 
-			var cloud1 = SpriteLoader.Create("cloud1");
-			clouds[a,4] = cloud1;
+			clouds[a,4] = SpriteLoader.Create("cloud1");
 			clouds[a,4].Position = new Vector2 (-195f,115.5f);
 			clouds[a,4].CenterSprite ();
 			clouds[a,4].Rotate (-1f);
 			cloudsNode2 [a].AddChild (clouds[a,4],-10);
 
-			var cloud2 = SpriteLoader.Create("cloud2");
-			clouds[a,5] = cloud2;
+			clouds[a,5] = SpriteLoader.Create("cloud2");
 			clouds[a,5].Position = new Vector2 (-120f,-142.5f);
 			clouds[a,5].CenterSprite ();
 			clouds[a,5].Rotate (-1f);
 			cloudsNode2 [a].AddChild (clouds[a,5],-10);
 
-			var cloud3 = SpriteLoader.Create("cloud3");
-			clouds[a,6] = cloud3;
+			clouds[a,6] = SpriteLoader.Create("cloud3");
 			clouds[a,6].Position = new Vector2 (156f,120f);
 			clouds[a,6].CenterSprite ();
 			clouds[a,6].Rotate (-1f);
 			cloudsNode2 [a].AddChild (clouds[a,6],-10);
 
-			var cloud4 = SpriteLoader.Create("cloud4");
-			clouds[a,7] = cloud4;
+			clouds[a,7] = SpriteLoader.Create("cloud4");
 			clouds[a,7].Position = new Vector2 (195f,-30f);
 			clouds[a,7].CenterSprite ();
 			clouds[a,7].Rotate (-1f);
@@ -780,86 +766,72 @@ namespace RollInTheHole_Vita
 
 			var scale = new Vector2 (1f, 1f);
 
-			SpriteUV LeftBottomBack = SpriteLoader.Create ("b001");
-			clouds[2,0] = LeftBottomBack;
+			clouds[2,0] = SpriteLoader.Create ("b001");
 			clouds[2,0].Position = new Vector2 (0f, 180f) * scale;
 			clouds[2,0].CenterSprite ();
 			cloudsNode[2].AddChild (clouds[2,0]);
 
-			SpriteUV LeftTopBack = SpriteLoader.Create ("b002");
-			clouds[2,1] = LeftTopBack;
+			clouds[2,1] = SpriteLoader.Create ("b002");
 			clouds[2,1].Position = new Vector2 (-150f, 0f) * scale;
 			clouds[2,1].CenterSprite ();
 			cloudsNode[2].AddChild (clouds[2,1]);
 			
-			SpriteUV RightMiddleBack = SpriteLoader.Create ("b003");
-			clouds[2,2] = RightMiddleBack;
+			clouds[2,2] = SpriteLoader.Create ("b003");
 			clouds[2,2].Position = new Vector2 (-156f, 120f) * scale;
 			clouds[2,2].CenterSprite ();
 			cloudsNode[2].AddChild (clouds[2,2]);
 			
-			SpriteUV RightBottomBack = SpriteLoader.Create ("b004");
-			clouds[2,3] = RightBottomBack;
+			clouds[2,3] = SpriteLoader.Create ("b004");
 			clouds[2,3].Position = new Vector2 (0, -180f) * scale;
 			clouds[2,3].CenterSprite ();
 			cloudsNode[2].AddChild (clouds[2,3]);
 			
-			SpriteUV RightTopBack = SpriteLoader.Create ("b005");
-			clouds[2,4] = RightTopBack;
+			clouds[2,4] = SpriteLoader.Create ("b005");
 			clouds[2,4].Position = new Vector2 (180f, -60f) * scale;
 			clouds[2,4].CenterSprite ();
 			cloudsNode[2].AddChild (clouds[2,4]);
 			
-			SpriteUV LeftMiddleLeftBack = SpriteLoader.Create ("b006");
-			clouds[2,5] = LeftMiddleLeftBack;
+			clouds[2,5] = SpriteLoader.Create ("b006");
 			clouds[2,5].Position = new Vector2 (-150f, -150f) * scale;
 			clouds[2,5].CenterSprite ();
 			cloudsNode[2].AddChild (clouds[2,5]);
 			
-			SpriteUV RightMiddleRightBack = SpriteLoader.Create ("b007");
-			clouds[2,6] = RightMiddleRightBack;
+			clouds[2,6] = SpriteLoader.Create ("b007");
 			clouds[2,6].Position = new Vector2 (165f, 60f) * scale;
 			clouds[2,6].CenterSprite ();
 			cloudsNode[2].AddChild (clouds[2,6]);
 
-			SpriteUV RightMiddle2RightBack = SpriteLoader.Create ("b008");
-			clouds[2,7] = RightMiddle2RightBack;
+			clouds[2,7] = SpriteLoader.Create ("b008");
 			clouds[2,7].Position = new Vector2 (15f, -180f) * scale;
 			clouds[2,7].CenterSprite ();
 			cloudsNode[2].AddChild (clouds[2,7]);
 
-			SpriteUV LeftBottom = SpriteLoader.Create ("a001");
-			clouds[2,8] = LeftBottom;
+			clouds[2,8] = SpriteLoader.Create ("a001");
 			clouds[2,8].Position = new Vector2 (-150f, 85.5f) * scale;
 			clouds[2,8].CenterSprite ();
 			cloudsNode2[2].AddChild (clouds[2,8]);
 			
-			SpriteUV RightTop = SpriteLoader.Create ("a002");
-			clouds[2,9] = RightTop;
+			clouds[2,9] = SpriteLoader.Create ("a002");
 			clouds[2,9].Position = new Vector2 (156f, 120f) * scale;
 			clouds[2,9].CenterSprite ();
 			cloudsNode2[2].AddChild (clouds[2,9]);
 			
-			SpriteUV LeftTop = SpriteLoader.Create ("a003");
-			clouds[2,10] = LeftTop;
+			clouds[2,10] = SpriteLoader.Create ("a003");
 			clouds[2,10].Position = new Vector2 (-120f, -142.5f) * scale;
 			clouds[2,10].CenterSprite ();
 			cloudsNode2[2].AddChild (clouds[2,10]);
 			
-			SpriteUV RightBottom = SpriteLoader.Create ("a004");
-			clouds[2,11] = RightBottom;
+			clouds[2,11] = SpriteLoader.Create ("a004");
 			clouds[2,11].Position = new Vector2 (195f, -30f) * scale;
 			clouds[2,11].CenterSprite ();
 			cloudsNode2[2].AddChild (clouds[2,11]);
 			
-			SpriteUV RightMiddle = SpriteLoader.Create ("a005");
-			clouds[2,12] = RightMiddle;
+			clouds[2,12] = SpriteLoader.Create ("a005");
 			clouds[2,12].Position = new Vector2 (156f, -120f) * scale;
 			clouds[2,12].CenterSprite ();
 			cloudsNode2[2].AddChild (clouds[2,12]);
 			
-			SpriteUV LeftMiddle = SpriteLoader.Create ("a006");
-			clouds[2,13] = LeftMiddle;
+			clouds[2,13] = SpriteLoader.Create ("a006");
 			clouds[2,13].Position = new Vector2 (-195f, -30f) * scale;
 			clouds[2,13].CenterSprite ();			
 			cloudsNode2[2].AddChild (clouds[2,13]);
