@@ -182,7 +182,7 @@ namespace RollInTheHole_Vita
 	/// </summary>
 	public class EaseAction : IntervalAction
 	{
-		public static float M_PI_X_2 = 3.1415927f * 2;
+		public static float M_PI_X_2 = FMath.PI * 2;
 		
 		protected IntervalAction other;
 		

@@ -54,8 +54,8 @@ namespace RollInTheHole_Vita
             // Changes physics coordinates into screen coordinates at 10 pixels per unit, measured
             // from the centre of the viewport. For example, on a 960×544 viewport, body X = 3
             // becomes 510.
-            Position = new Vector2(Body.Position.X * 10 + Director.Instance.GL.Context.GetViewport().Width / 2,
-                Body.Position.Y * 10 + Director.Instance.GL.Context.GetViewport().Height / 2);
+            Position = new Vector2(Body.Position.X * OPENGLSCALE_TRANSLATE + Director.Instance.GL.Context.GetViewport().Width / 2,
+                Body.Position.Y * OPENGLSCALE_TRANSLATE + Director.Instance.GL.Context.GetViewport().Height / 2);
 
 
         }

@@ -79,7 +79,7 @@ namespace RollInTheHole_Vita{
 				}
 				// Physics units map to screen pixels at a scale of 10, with the physics origin at
 				// the viewport centre.
-				Position = new Sce.PlayStation.Core.Vector2 ((((Body.Position).X*(10))+Director.Instance.GL.Context.GetViewport().Width/2), (((Body.Position).Y*(10))+Director.Instance.GL.Context.GetViewport().Height/2));
+				Position = new Sce.PlayStation.Core.Vector2 ((((Body.Position).X*(OPENGLSCALE_TRANSLATE))+Director.Instance.GL.Context.GetViewport().Width/2), (((Body.Position).Y*(OPENGLSCALE_TRANSLATE))+Director.Instance.GL.Context.GetViewport().Height/2));
 				_sprite.Rotation = (new Sce.PlayStation.Core.Vector2((float)System.Math.Cos(Body.Rotation),(float)System.Math.Sin(Body.Rotation)));
 				float angularVelocityCopy = Body.AngularVelocity;
 				{

@@ -46,8 +46,8 @@ namespace RollInTheHole_Vita
 			
 			
 			Vector2 size;
-			size.X = Body.Width.X * 10.0f * 2.0f;
-			size.Y = Body.Width.Y * 10.0f;
+			size.X = Body.Width.X * OPENGLSCALE_TRANSLATE * 2.0f;
+			size.Y = Body.Width.Y * OPENGLSCALE_TRANSLATE;
 			
 			Position = new Vector2( size.X /2, size.Y /2);
 			
@@ -140,7 +140,7 @@ namespace RollInTheHole_Vita
 			   // Physics units map to the screen at 10 pixels each, with the origin at the
 			   // viewport centre. Example: body X 3 and width 1 on a 960-wide viewport gives 30 +
 			   // 480 − 10 = 500.
-			   Position = new Vector2((Body.Position.X * 10) + (Director.Instance.GL.Context.GetViewport().Width/2) - Body.Width.X* 10, (Body.Position.Y * 10) + (Director.Instance.GL.Context.GetViewport().Height/2));
+			   Position = new Vector2((Body.Position.X * OPENGLSCALE_TRANSLATE) + (Director.Instance.GL.Context.GetViewport().Width/2) - Body.Width.X* OPENGLSCALE_TRANSLATE, (Body.Position.Y * OPENGLSCALE_TRANSLATE) + (Director.Instance.GL.Context.GetViewport().Height/2));
 			}
 		}
 		

@@ -726,7 +726,7 @@ namespace RollInTheHole_Vita
             
             // Past level 24 the world is over. World 3 goes to the outro and the other worlds go
             // back to their sub-menu.
-            if(levelNumber +1 > 24)
+            if(levelNumber +1 > GameConstants.LEVELS_PER_WORLD)
             {
                 if(worldNumber == 3)
                 {

@@ -70,8 +70,8 @@ namespace RollInTheHole_Vita
 			Vector2 sizeSprite = new Vector2 ();
 			// Sprite width is twice the body width in pixels (3 * 10 * 2 = 60) and height is one
 			// body width (3 * 10 = 30).
-			sizeSprite.X = Body.Width.X * 10f * 2f;
-			sizeSprite.Y = Body.Width.Y * 10f; 
+			sizeSprite.X = Body.Width.X * OPENGLSCALE_TRANSLATE * 2f;
+			sizeSprite.Y = Body.Width.Y * OPENGLSCALE_TRANSLATE; 
 			
 			_sprite.CenterSprite();
 			_sprite.Position = new Vector2(sizeSprite.X / 2f, sizeSprite.Y / 2f);
@@ -206,7 +206,7 @@ namespace RollInTheHole_Vita
 								BRINENEXGrassParticle particle = new BRINENEXGrassParticle(1);
 								// The particles sit at the hero's x plus half the body width in
 								// pixels (3 / 2 * 10 = 15).
-								particle.Position = new Vector2(this.Position.X + Body.width.X/2 * 10, Position.Y);
+								particle.Position = new Vector2(this.Position.X + Body.width.X/2 * OPENGLSCALE_TRANSLATE, Position.Y);
 			
 								_gameNode.gameNodeScreen.AddChild (particle, 1000);
 								particle.AddParticles(Vector2.Zero);
@@ -219,7 +219,7 @@ namespace RollInTheHole_Vita
 								//ADD PARTICLES
 								block = true;
 								BRINENEXSandParticle particle = new BRINENEXSandParticle(1);
-								particle.Position = new Vector2(this.Position.X + Body.width.X/2 * 10, Position.Y);
+								particle.Position = new Vector2(this.Position.X + Body.width.X/2 * OPENGLSCALE_TRANSLATE, Position.Y);
 			
 								_gameNode.gameNodeScreen.AddChild (particle, 1000);
 								particle.AddParticles(Vector2.Zero);
@@ -232,7 +232,7 @@ namespace RollInTheHole_Vita
 								//ADD PARTICLES
 								block = true;
 								BRINENEXSnowParticle particle = new BRINENEXSnowParticle(1);
-								particle.Position = new Vector2(this.Position.X + Body.width.X/2 * 10, Position.Y);
+								particle.Position = new Vector2(this.Position.X + Body.width.X/2 * OPENGLSCALE_TRANSLATE, Position.Y);
 			
 								_gameNode.gameNodeScreen.AddChild (particle, 1000);
 								particle.AddParticles(Vector2.Zero);
@@ -245,7 +245,7 @@ namespace RollInTheHole_Vita
 								//ADD PARTICLES
 								block = true;
 								BRINENEXStarParticle particle = new BRINENEXStarParticle(1);
-								particle.Position = new Vector2(this.Position.X + Body.width.X/2 * 10, Position.Y);
+								particle.Position = new Vector2(this.Position.X + Body.width.X/2 * OPENGLSCALE_TRANSLATE, Position.Y);
 			
 								_gameNode.gameNodeScreen.AddChild (particle, 1000);
 								particle.AddParticles(Vector2.Zero);
@@ -258,7 +258,7 @@ namespace RollInTheHole_Vita
 								//ADD PARTICLES
 								block = true;
 								BRINENEXParticleStarHard particle = new BRINENEXParticleStarHard(1);
-								particle.Position = new Vector2(this.Position.X + Body.width.X/2 * 10, Position.Y);
+								particle.Position = new Vector2(this.Position.X + Body.width.X/2 * OPENGLSCALE_TRANSLATE, Position.Y);
 			
 								_gameNode.gameNodeScreen.AddChild (particle, 1000);
 								particle.AddParticles(Vector2.Zero);
@@ -346,8 +346,8 @@ namespace RollInTheHole_Vita
 				base.Update(dt);
 				// Physics units are 10 pixels. The origin is moved to the viewport centre and
 				// offset by the full body width in x and half the body height in y.
-				Position = new Vector2(Body.Position.X * 10 + (Director.Instance.GL.Context.GetViewport().Width / 2) - Body.Width.X *10, 
-			                       Body.Position.Y * 10 + (Director.Instance.GL.Context.GetViewport().Height / 2) - (Body.Width.Y * 10) /2);
+				Position = new Vector2(Body.Position.X * OPENGLSCALE_TRANSLATE + (Director.Instance.GL.Context.GetViewport().Width / 2) - Body.Width.X *OPENGLSCALE_TRANSLATE, 
+			                       Body.Position.Y * OPENGLSCALE_TRANSLATE + (Director.Instance.GL.Context.GetViewport().Height / 2) - (Body.Width.Y * OPENGLSCALE_TRANSLATE) /2);
 				
 				_sprite.Rotation = new Vector2((float)Math.Cos(Body.Rotation), (float)Math.Sin(Body.Rotation));
 				

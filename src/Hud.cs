@@ -344,13 +344,13 @@ namespace RollInTheHole_Vita
             // Both halves are rotated 90 degrees, given in radians. Their pivots sit at opposite
             // edges and one is mirrored, so together they form one symmetric panel.
             backgroundNode1.CenterSprite(new PVector2(1.0f, 0.5f));
-			backgroundNode1.Angle = 90 * 0.01745329251f;
+			backgroundNode1.Angle = deg2rad(90);
             backgroundNode1.Color = Colors.White;
             _tutorialNode.AddChild(backgroundNode1);
 			
             backgroundNode2 = SpriteLoader.Create("tut");
             backgroundNode2.CenterSprite(new PVector2(0, 0.5f));
-            backgroundNode2.Angle = 90 * 0.01745329251f;
+            backgroundNode2.Angle = deg2rad(90);
 			backgroundNode2.FlipU = true;
 			backgroundNode2.Position = new PVector2(0, 0);
             backgroundNode2.Color = Colors.White;
@@ -500,7 +500,7 @@ namespace RollInTheHole_Vita
 
             leftFingerSprite = SpriteLoader.Create("tut_finger");
             leftFingerSprite.CenterSprite();
-            leftFingerSprite.Angle = 0.01745329251f * (-45);
+            leftFingerSprite.Angle = deg2rad(-45);
 			// The fingers sit at the lower corners of the board, rotated 45 degrees each way,
 			// pointing inward.
 			leftFingerSprite.Position = new PVector2(- tut.Quad.S.X / 2, - tut.Quad.S.Y / 2);
@@ -510,7 +510,7 @@ namespace RollInTheHole_Vita
 			
 			rightFingerSprite = SpriteLoader.Create("tut_finger");
             rightFingerSprite.CenterSprite();
-            rightFingerSprite.Angle = 0.01745329251f * (45);
+            rightFingerSprite.Angle = deg2rad(45);
 			rightFingerSprite.Position = new PVector2(tut.Quad.S.X / 2, - tut.Quad.S.Y / 2);
 			tut.AddChild(rightFingerSprite);
 			
@@ -542,8 +542,8 @@ namespace RollInTheHole_Vita
 		
 		     Repeat actionSpriteTutThrow = new Repeat(
 		         Sequence.Construct(
-		             new EaseSineInOut(new UltimateRotateBy(rotateTime, -2 * 3.14159265359f)),
-		             new EaseSineInOut(new UltimateRotateBy(rotateTime, 2 * 3.14159265359f))
+		             new EaseSineInOut(new UltimateRotateBy(rotateTime, -2 * FMath.PI)),
+		             new EaseSineInOut(new UltimateRotateBy(rotateTime, 2 * FMath.PI))
 		             ), 1000);
 	
 		     Repeat actionSpriteTutThrow2 = new Repeat(
@@ -594,8 +594,8 @@ namespace RollInTheHole_Vita
 		
 		     Repeat actionSpriteTutThrow = new Repeat(
 		         Sequence.Construct(
-		             new EaseSineInOut(new UltimateRotateBy(rotateTime, -2 * 3.14159265359f)),
-		             new EaseSineInOut(new UltimateRotateBy(rotateTime, 2 * 3.14159265359f))
+		             new EaseSineInOut(new UltimateRotateBy(rotateTime, -2 * FMath.PI)),
+		             new EaseSineInOut(new UltimateRotateBy(rotateTime, 2 * FMath.PI))
 		             ), 1000);
 	
 		     Repeat actionSpriteTutThrow2 = new Repeat(

@@ -113,7 +113,7 @@ namespace RollInTheHole_Vita
 			
 			// Body coordinates map to screen pixels at 10 pixels per physics unit, offset by half
 			// the viewport, so body (0,0) sits at the screen centre.
-			Position = new Vector2(Body.Position.X*10+Director.Instance.GL.Context.GetViewport().Width/2,Body.Position.Y*10+Director.Instance.GL.Context.GetViewport().Height/2);
+			Position = new Vector2(Body.Position.X*OPENGLSCALE_TRANSLATE+Director.Instance.GL.Context.GetViewport().Width/2,Body.Position.Y*OPENGLSCALE_TRANSLATE+Director.Instance.GL.Context.GetViewport().Height/2);
 			
 			if (this._gameNode._state == GameNode.GameState.PAUSED)
 				return;

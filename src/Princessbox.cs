@@ -301,8 +301,8 @@ namespace RollInTheHole_Vita
             Vector2 s;
             // Portal centre: X is Body.Width.X * 20 and Y is Body.Width.Y * 10, each halved. A
             // width of (1,1) places it at (10,5).
-            s.X = Body.Width.X * 10 * 2;
-            s.Y = Body.Width.Y * 10;
+            s.X = Body.Width.X * OPENGLSCALE_TRANSLATE * 2;
+            s.Y = Body.Width.Y * OPENGLSCALE_TRANSLATE;
 
             this.portal.Position = new Vector2(s.X / 2, s.Y / 2);
 

@@ -289,10 +289,10 @@ namespace RollInTheHole_Vita
 			// Pixels per second divided by 10 gives physics units; for example translation 330
 			// becomes 300 after the -30 correction, and over duration 3 that is 300/3/10 = 10. A
 			// duration of 0 gives a division by zero.
-			float vel = ((translationInPixels_ / duration_) / 10);
+			float vel = ((translationInPixels_ / duration_) / OPENGLSCALE_TRANSLATE);
 			velocity_ = new Vector2(vel, 0);
 			
-			finalPosition_ = origPosition_ + new Vector2(translationInPixels_/10, 0);
+			finalPosition_ = origPosition_ + new Vector2(translationInPixels_/OPENGLSCALE_TRANSLATE, 0);
 			
 			// A negative translation is normalised: speed is made positive, the start and end
 			// points are swapped, and the ship begins going backward.
@@ -422,8 +422,8 @@ namespace RollInTheHole_Vita
 			
 			// Maps physics units to pixels: scale by 10 and measure from the centre of the
 			// viewport.
-			Position = new Vector2(Body.Position.X*10 + Director.Instance.GL.Context.GetViewport().Width / 2,
-										Body.Position.Y*10 + Director.Instance.GL.Context.GetViewport().Height / 2);
+			Position = new Vector2(Body.Position.X*OPENGLSCALE_TRANSLATE + Director.Instance.GL.Context.GetViewport().Width / 2,
+										Body.Position.Y*OPENGLSCALE_TRANSLATE + Director.Instance.GL.Context.GetViewport().Height / 2);
 		}
 
 		/// <summary>

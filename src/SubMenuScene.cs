@@ -416,7 +416,7 @@ namespace RollInTheHole_Vita
 		private void createPlanets() {	
 
 			
-			lockedSpr = new BRINENEXButton[3];
+			lockedSpr = new BRINENEXButton[GameConstants.MAX_WORLDS];
 
 			//planet sprites node
 			_planetsNode = new Node ();

@@ -44,8 +44,8 @@ namespace RollInTheHole_Vita
 		  this.Body.Mass=0.2f;
 		  
 		  Vector2 size;
-		  size.X=this.Body.Width.X*10*2;
-			size.Y=this.Body.Width.Y*10;
+		  size.X=this.Body.Width.X*OPENGLSCALE_TRANSLATE*2;
+			size.Y=this.Body.Width.Y*OPENGLSCALE_TRANSLATE;
 		  
 		  this.Position=new Vector2(size.X/2,size.Y/2);
 		  
@@ -72,7 +72,7 @@ namespace RollInTheHole_Vita
 			Body.Sleep=false;
 			// Subtracts half the body width in pixels to cancel the sprite's offset of Width.X*5
 			// inside the node.
-			this.Position = new Vector2(this.Body.Position.X*10+Director.Instance.GL.Context.GetViewport().Width/2-(this.Body.Width.X*10)/2,this.Body.Position.Y*10+Director.Instance.GL.Context.GetViewport().Height/2);
+			this.Position = new Vector2(this.Body.Position.X*OPENGLSCALE_TRANSLATE+Director.Instance.GL.Context.GetViewport().Width/2-(this.Body.Width.X*OPENGLSCALE_TRANSLATE)/2,this.Body.Position.Y*OPENGLSCALE_TRANSLATE+Director.Instance.GL.Context.GetViewport().Height/2);
 		}
 	}
 }

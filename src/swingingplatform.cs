@@ -108,7 +108,7 @@ namespace RollInTheHole_Vita
 			this.chainCog_ = SpriteLoader.Create("chain_cog");
 			this.chainCog_.CenterSprite();
 		  // Same body-to-screen mapping as the platform: 10 px per unit, centred on the viewport.
-		  this.chainCog_.Position = new Vector2(BDpole.Position.X*10+Director.Instance.GL.Context.GetViewport().Width/2,BDpole.Position.Y*10+Director.Instance.GL.Context.GetViewport().Height/2);
+		  this.chainCog_.Position = new Vector2(BDpole.Position.X*OPENGLSCALE_TRANSLATE+Director.Instance.GL.Context.GetViewport().Width/2,BDpole.Position.Y*OPENGLSCALE_TRANSLATE+Director.Instance.GL.Context.GetViewport().Height/2);
 		  
 
 			SpriteList leftChain = new SpriteList(SpriteLoader.TextureInfoCache["/Application/data/Sprites/platforms.png"]);
@@ -191,7 +191,7 @@ namespace RollInTheHole_Vita
 				}
 			}
 			// The sprite follows the body even while paused, so the view stays in sync.
-			base.Position=new Vector2(Body.Position.X*10+Director.Instance.GL.Context.GetViewport().Width/2,Body.Position.Y*10+Director.Instance.GL.Context.GetViewport().Height/2);
+			base.Position=new Vector2(Body.Position.X*OPENGLSCALE_TRANSLATE+Director.Instance.GL.Context.GetViewport().Width/2,Body.Position.Y*OPENGLSCALE_TRANSLATE+Director.Instance.GL.Context.GetViewport().Height/2);
 			Angle=Body.rotation;
 			chainCog_.Angle = 1*Angle;	
 		}
