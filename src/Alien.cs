@@ -17,11 +17,11 @@ namespace RollInTheHole_Vita
         private float shootingRate_;
         private float timerDT_;
 
-        List<SpriteUV> frame1 = new List<SpriteUV>();
-        List<SpriteUV> frame2 = new List<SpriteUV>();
-        List<SpriteUV> frame3 = new List<SpriteUV>();
-        List<SpriteUV> frame4 = new List<SpriteUV>();
-        List<SpriteUV> frame5 = new List<SpriteUV>();
+        List<SpriteUV> peekFrames = new List<SpriteUV>();
+        List<SpriteUV> lookLeftFrames = new List<SpriteUV>();
+        List<SpriteUV> lookRightFrames = new List<SpriteUV>();
+        List<SpriteUV> retreatFrames = new List<SpriteUV>();
+        List<SpriteUV> hideFrames = new List<SpriteUV>();
 
         private float timer;
         private Boolean alienVisible_;
@@ -105,10 +105,10 @@ namespace RollInTheHole_Vita
             ActionManager.Instance.RemoveAllActionsForTarget(alien);
             shoot_ = false;
 
-            BRINENEXAnim animPre = new BRINENEXAnim(3, frame1);
-            BRINENEXAnim animLeft = new BRINENEXAnim(4, frame2);
-            BRINENEXAnim animPrave = new BRINENEXAnim(4, frame3);
-            BRINENEXAnim animPost = new BRINENEXAnim(5, frame4);
+            BRINENEXAnim animPre = new BRINENEXAnim(3, peekFrames);
+            BRINENEXAnim animLeft = new BRINENEXAnim(4, lookLeftFrames);
+            BRINENEXAnim animRight = new BRINENEXAnim(4, lookRightFrames);
+            BRINENEXAnim animPost = new BRINENEXAnim(5, retreatFrames);
             
             CallFunc hide = new CallFunc(hideAlien);
             CallFunc visible = new CallFunc(alienVisible);
@@ -116,7 +116,7 @@ namespace RollInTheHole_Vita
             // The visible callback comes right after the peek animation, so shooting can start
             // while the alien is still looking left and right.
             Sequence seq = Sequence.Construct(animPre, visible, new DelayTime(1), animLeft, new DelayTime(1),
-                 animPrave, new DelayTime(1), animPost, new DelayTime(1), hide, new DelayTime(1));
+                 animRight, new DelayTime(1), animPost, new DelayTime(1), hide, new DelayTime(1));
 
             ActionManager.Instance.AddAction(seq, alien);
             
@@ -126,7 +126,7 @@ namespace RollInTheHole_Vita
         {
             alienVisible_ = false;
 
-            ActionManager.Instance.AddAction(new BRINENEXAnim(5, frame5), alien);
+            ActionManager.Instance.AddAction(new BRINENEXAnim(5, hideFrames), alien);
         }
 
         public void alienVisible()
@@ -238,7 +238,7 @@ namespace RollInTheHole_Vita
 
             ActionManager.Instance.RemoveAllActionsForTarget(alien);
 
-            alien.UV = frame3[frame3.Count - 1].UV;
+            alien.UV = lookRightFrames[lookRightFrames.Count - 1].UV;
 
                 CallFunc hide = new CallFunc(hideAlien);
 
@@ -285,7 +285,7 @@ namespace RollInTheHole_Vita
 
             ActionManager.Instance.RemoveAllActionsForTarget(alien);
 
-            alien.UV = frame2[frame2.Count - 1].UV;
+            alien.UV = lookLeftFrames[lookLeftFrames.Count - 1].UV;
 
                 CallFunc hide = new CallFunc(hideAlien);
 
@@ -381,7 +381,7 @@ namespace RollInTheHole_Vita
                 SpriteUV spriteUV= SpriteLoader.Create(strName);
                 spriteUV.CenterSprite();
                 spriteUV.Visible = false;
-                frame1.Add(spriteUV);
+                peekFrames.Add(spriteUV);
             }
 
             for (int i = 16; i <= 24; i++)
@@ -391,7 +391,7 @@ namespace RollInTheHole_Vita
                 SpriteUV spriteUV = SpriteLoader.Create(strName);
                 spriteUV.CenterSprite();
                 spriteUV.Visible = false;
-                frame2.Add(spriteUV);
+                lookLeftFrames.Add(spriteUV);
             }
 
 
@@ -403,7 +403,7 @@ namespace RollInTheHole_Vita
                 SpriteUV spriteUV = SpriteLoader.Create(strName);
                 spriteUV.CenterSprite();
                 spriteUV.Visible = false;
-                frame3.Add(spriteUV);
+                lookRightFrames.Add(spriteUV);
             }
 
             for (int i = 32; i <= 40; i++)
@@ -414,7 +414,7 @@ namespace RollInTheHole_Vita
                 SpriteUV spriteUV = SpriteLoader.Create(strName);
                 spriteUV.CenterSprite();
                 spriteUV.Visible = false;
-                frame4.Add(spriteUV);
+                retreatFrames.Add(spriteUV);
             }
 
             for (int i = 41; i <= 49; i++)
@@ -425,7 +425,7 @@ namespace RollInTheHole_Vita
                 SpriteUV spriteUV = SpriteLoader.Create(textureName);
                 spriteUV.CenterSprite();
                 spriteUV.Visible = false;
-                frame5.Add(spriteUV);
+                hideFrames.Add(spriteUV);
             }
         }
     }

@@ -132,10 +132,10 @@ namespace RollInTheHole_Vita
 					}
 				}
 			}
-			string strZoom;
+			string strFlip;
 			// Convert.ToInt16 throws on values that are not numbers. This and the "back" branch
 			// need _sprite, which exists only if "decoration" was given.
-			if (parameters.TryGetValue ("flip", out strZoom) && System.Convert.ToInt16 (strZoom) == 1) {
+			if (parameters.TryGetValue ("flip", out strFlip) && System.Convert.ToInt16 (strFlip) == 1) {
 				this._sprite.FlipU = true;
 			}
 

@@ -83,20 +83,20 @@ namespace RollInTheHole_Vita{
 				_sprite.Rotation = (new Sce.PlayStation.Core.Vector2((float)System.Math.Cos(Body.Rotation),(float)System.Math.Sin(Body.Rotation)));
 				float angularVelocityCopy = Body.AngularVelocity;
 				{
-			    	float tester = 0.05f*angularVelocityCopy;
+			    	float targetRotation = 0.05f*angularVelocityCopy;
 			  		// The target tilt is 0.05 times the angular velocity, clamped to plus or minus
 			  		// PI/4; with spin capped at 6 it reaches only 0.3, so the clamp binds only
 			  		// when that cap is exceeded.
-			  		if(tester > System.Math.PI/4){
-						tester = (float)(System.Math.PI/4);
-					}else if(tester < -System.Math.PI/4){
-						tester = -(float)(System.Math.PI/4);
+			  		if(targetRotation > System.Math.PI/4){
+						targetRotation = (float)(System.Math.PI/4);
+					}else if(targetRotation < -System.Math.PI/4){
+						targetRotation = -(float)(System.Math.PI/4);
 					}
 			 		float amount = (1.0f/20.0f);
 			  		// Exponential smoothing with weight 1/20: each frame moves rotationOld 5%
 			  		// toward the target, so a held target of 0.5 takes it from 0 to 0.025, then
 			  		// about 0.049, giving the head and bag a lagging wobble.
-			  		rotationOld = tester * amount + rotationOld*(1.0f-amount);
+			  		rotationOld = targetRotation * amount + rotationOld*(1.0f-amount);
 				}
 			
 				head_.Rotation = new Sce.PlayStation.Core.Vector2((float)System.Math.Cos(-((Body.rotation)-rotationOld)),(float)System.Math.Sin(-((Body.rotation)-rotationOld)));

@@ -60,7 +60,7 @@ namespace RollInTheHole_Vita
         private IcreamParticle p;
         private Snow snowSystem;
         static float rendering_scale = 10.0f;
-        static float velocityX = 0.0f;
+        static float tiltBaselineX = 0.0f;
         
         
         private double maxStep = 0.04;
@@ -638,29 +638,29 @@ namespace RollInTheHole_Vita
             else if(_hud._controlType == Hud.ControlType.TILT)
             {
                 MotionData data = Motion.GetData(0);
-                Vector3 inputAudioLeft = data.Acceleration;
+                Vector3 acceleration = data.Acceleration;
                 // The first non-zero reading becomes the neutral tilt, and later readings are
-                // measured against it. velocityX is static, so the baseline carries over to later
-                // levels.
-                if(velocityX == 0)
+                // measured against it. tiltBaselineX is static, so the baseline carries over to
+                // later levels.
+                if(tiltBaselineX == 0)
                 {
-                    velocityX = inputAudioLeft.X;
+                    tiltBaselineX = acceleration.X;
                 }
                 
-                inputAudioLeft.X -= velocityX;
+                acceleration.X -= tiltBaselineX;
                 
                 
                 // The X deviation is scaled by 100 and needs to pass 25, which is 0.25 in
                 // acceleration units, before any force is applied. This gives a dead zone around
                 // the neutral tilt.
-                clicked_pos.X = inputAudioLeft.X * 100f;
-                float speed = 25.0f;
-                if(clicked_pos.X > speed)
+                clicked_pos.X = acceleration.X * 100f;
+                float deadZone = 25.0f;
+                if(clicked_pos.X > deadZone)
                 {
                     
                     addForceToHero(-1.0f);
                 }
-                else if(clicked_pos.X < -speed)
+                else if(clicked_pos.X < -deadZone)
                 {
                     
                     addForceToHero(1.0f);

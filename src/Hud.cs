@@ -23,7 +23,7 @@ namespace RollInTheHole_Vita
 		
 		private Node scoreNode;
 		public Label levelLabel;
-		public Label levelLabel2;
+		public Label scoreLabel;
         public enum ControlType
         {
             TOUCH,
@@ -53,7 +53,7 @@ namespace RollInTheHole_Vita
         private float timeSprCurrentTime;
         private float timeSumaryStep;
         private Label summaryText;
-		private Label summaryText2;
+		private Label summaryValue;
 		private int levelScore;
 		
         private SpriteUV medal;
@@ -189,16 +189,16 @@ namespace RollInTheHole_Vita
 				uint score = gameNode.saveData.scores[(gameNode.worldNumber - 1) * GameConstants.LEVELS_PER_WORLD + gameNode.levelNumber - 1];
 				// A stored score of 0 or 1 shows the zero placeholder instead of the number.
 				if (score <= 1) {
-				levelLabel2 = new Label(Strings.StringsCache["Score"] + ": 0000", fontMap);
+				scoreLabel = new Label(Strings.StringsCache["Score"] + ": 0000", fontMap);
 				} else {
-				levelLabel2 = new Label(Strings.StringsCache["Score"] + ": " + score, fontMap);
+				scoreLabel = new Label(Strings.StringsCache["Score"] + ": " + score, fontMap);
 				}
-				levelLabel2.Position = new Sce.PlayStation.Core.Vector2(WIDTH - 175, 0);
+				scoreLabel.Position = new Sce.PlayStation.Core.Vector2(WIDTH - 175, 0);
 				// Shifts the label left by a fifth of its own width, so longer scores stay on
 				// screen.
-				levelLabel2.Position -= new PVector2 (levelLabel2.GetlContentLocalBounds().Size.X / 5, 0);
-				gameNode.AddChild(levelLabel2,120);
-				levelLabel2.Color = Colors.White;
+				scoreLabel.Position -= new PVector2 (scoreLabel.GetlContentLocalBounds().Size.X / 5, 0);
+				gameNode.AddChild(scoreLabel,120);
+				scoreLabel.Color = Colors.White;
 				
 				// The fade counter starts at 2 and drops 0.01 per frame. The alpha is counter / 2,
 				// so the labels fade from opaque to clear over 200 frames.
@@ -214,7 +214,7 @@ namespace RollInTheHole_Vita
 
 			if (labelDelta <= 2) {
 				levelLabel.Color.A = labelDelta/2;
-				levelLabel2.Color.A = labelDelta/2;
+				scoreLabel.Color.A = labelDelta/2;
 			}
 			
 			// The counter is reset to 2 so a later Schedule(hideLabels) runs a full fade again.
@@ -649,7 +649,7 @@ namespace RollInTheHole_Vita
 			// Restores the labels to full opacity while the menu is open, overriding any fade in
 			// progress.
 			levelLabel.Color = new Sce.PlayStation.Core.Vector4(1.0f, 1.0f, 1.0f, 1.0f);
-			levelLabel2.Color = new Sce.PlayStation.Core.Vector4(1.0f, 1.0f, 1.0f, 1.0f);
+			scoreLabel.Color = new Sce.PlayStation.Core.Vector4(1.0f, 1.0f, 1.0f, 1.0f);
 			createInGameMenu();
 			if (SoundSystem.BGMPlayer != null) {
 				if (musicSchedulerON) {
@@ -663,7 +663,7 @@ namespace RollInTheHole_Vita
 		public void hideInGameMenu()
         {
 			levelLabel.Color = new Sce.PlayStation.Core.Vector4(1.0f, 1.0f, 1.0f, 1.0f);
-			levelLabel2.Color = new Sce.PlayStation.Core.Vector4(1.0f, 1.0f, 1.0f, 1.0f);
+			scoreLabel.Color = new Sce.PlayStation.Core.Vector4(1.0f, 1.0f, 1.0f, 1.0f);
 			backgroundNode.RemoveAllChildren(true);
             showedInGameMenu = false;
             // Only this world and level condition puts the game back into PLAYING. Otherwise the
@@ -698,7 +698,7 @@ namespace RollInTheHole_Vita
 				// Resuming sets the labels to fully transparent, which ends their visibility for
 				// the rest of the level.
 				levelLabel.Color = new Sce.PlayStation.Core.Vector4(0.0f, 0.0f, 0.0f, 0.0f);
-				levelLabel2.Color = new Sce.PlayStation.Core.Vector4(0.0f, 0.0f, 0.0f, 0.0f);
+				scoreLabel.Color = new Sce.PlayStation.Core.Vector4(0.0f, 0.0f, 0.0f, 0.0f);
 
 				
             	backgroundNode.RemoveAllChildren(true);
@@ -1030,9 +1030,9 @@ namespace RollInTheHole_Vita
             };
             summaryBackground.AddChild(button2);
 
-            SpriteUV replay = SpriteLoader.Create("level_select");
-            replay.CenterSprite();
-            button2.AddChild(replay);
+            SpriteUV levelSelect = SpriteLoader.Create("level_select");
+            levelSelect.CenterSprite();
+            button2.AddChild(levelSelect);
 			
 			
 			
@@ -1045,9 +1045,9 @@ namespace RollInTheHole_Vita
             };
             summaryBackground.AddChild(button3);
 
-            SpriteUV okTex = SpriteLoader.Create("replay");
-            okTex.CenterSprite();
-            button3.AddChild(okTex);
+            SpriteUV replay = SpriteLoader.Create("replay");
+            replay.CenterSprite();
+            button3.AddChild(replay);
 			
 			
 			
@@ -1078,12 +1078,12 @@ namespace RollInTheHole_Vita
 			
 			
 			
-			summaryText2 = new Label();
-			summaryText2.FontMap = summaryFontMap;
-			summaryText2.Position = new PVector2 (-15f, 40f);
-			summaryText2.Text = "    ";
-			summaryText2.Position -= new PVector2 (summaryText2.GetlContentLocalBounds().Size.X/2, 10f);
-			summaryBackground.AddChild(summaryText2,1);
+			summaryValue = new Label();
+			summaryValue.FontMap = summaryFontMap;
+			summaryValue.Position = new PVector2 (-15f, 40f);
+			summaryValue.Text = "    ";
+			summaryValue.Position -= new PVector2 (summaryValue.GetlContentLocalBounds().Size.X/2, 10f);
+			summaryBackground.AddChild(summaryValue,1);
 			
             CallFuncN myAction = new CallFuncN(this.showPopupWindow);
             ActionManager.Instance.AddAction(myAction, summaryBackground);
@@ -1142,19 +1142,19 @@ namespace RollInTheHole_Vita
             // scale, so stars keep any scale they were given.
             Sequence seq = new Sequence(new ScaleTo(0.06f * tscale, oldScale.X * 1.2f, oldScale.Y * 0.8f), new Sequence(new ScaleTo(0.07f * tscale, oldScale.X * 0.85f, oldScale.Y * 1.15f), new Sequence(new ScaleTo(0.09f * tscale, oldScale.X * 1.1f, oldScale.Y * 0.9f), new Sequence(new ScaleTo(0.1f * tscale, oldScale.X * 0.95f, oldScale.Y * 1.05f), new ScaleTo(0.12f * tscale, oldScale.X * 1f, oldScale.Y * 1f)))));
 
-            int levelN = int.Parse(sprite.Name);
+            int starIndex = int.Parse(sprite.Name);
 
             summaryText.Text = Strings.StringsCache["Ice_Bonus"];
 			
 			// The value label is re-centred by adding back its old half-width, changing the
 			// text, and then subtracting the new half-width.
-			summaryText2.Position += new PVector2 (summaryText2.GetlContentLocalBounds().Size.X/2, 0f);
-			summaryText2.Text = 700 * (levelN + 1) + "";
-			summaryText2.Position -= new PVector2 (summaryText2.GetlContentLocalBounds().Size.X/2, 0f);
+			summaryValue.Position += new PVector2 (summaryValue.GetlContentLocalBounds().Size.X/2, 0f);
+			summaryValue.Text = 700 * (starIndex + 1) + "";
+			summaryValue.Position -= new PVector2 (summaryValue.GetlContentLocalBounds().Size.X/2, 0f);
 			
 			// Sets the field to the star bonus so far. After the last star this equals 700 *
 			// Score, the base that summaryTime adds the time bonus to.
-			levelScore = 700 * (levelN + 1);
+			levelScore = 700 * (starIndex + 1);
 			
             ActionManager.Instance.AddAction(seq, sprite);
         }
@@ -1171,9 +1171,9 @@ namespace RollInTheHole_Vita
 				summaryText.Text = Strings.StringsCache["Final_Score"];
 				summaryText.Position -= new PVector2 (summaryText.GetlContentLocalBounds().Size.X/2, 0f);
 				
-				summaryText2.Position += new PVector2 (summaryText2.GetlContentLocalBounds().Size.X/2, 0f);
-				summaryText2.Text = levelScore + "";
-				summaryText2.Position -= new PVector2 (summaryText2.GetlContentLocalBounds().Size.X/2, 0f);
+				summaryValue.Position += new PVector2 (summaryValue.GetlContentLocalBounds().Size.X/2, 0f);
+				summaryValue.Text = levelScore + "";
+				summaryValue.Position -= new PVector2 (summaryValue.GetlContentLocalBounds().Size.X/2, 0f);
 				
 				// The medal exists only when the new score beat the stored one, and it pops 1
 				// after the final score appears.
@@ -1191,9 +1191,9 @@ namespace RollInTheHole_Vita
 				summaryText.Text = Strings.StringsCache["Time_Bonus"];
 				summaryText.Position -= new PVector2 (summaryText.GetlContentLocalBounds().Size.X/2, 0f);
 				
-				summaryText2.Position += new PVector2 (summaryText2.GetlContentLocalBounds().Size.X/2, 0f);
-				summaryText2.Text = levelScore + "";
-				summaryText2.Position -= new PVector2 (summaryText2.GetlContentLocalBounds().Size.X/2, 0f);
+				summaryValue.Position += new PVector2 (summaryValue.GetlContentLocalBounds().Size.X/2, 0f);
+				summaryValue.Text = levelScore + "";
+				summaryValue.Position -= new PVector2 (summaryValue.GetlContentLocalBounds().Size.X/2, 0f);
 				
 				CallFuncN myActionTimeSummary = new CallFuncN(this.summaryTime);
 				// Each call queues the next one 0.5 later, so there are about 20 ticks. The chain

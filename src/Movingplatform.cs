@@ -79,12 +79,12 @@ namespace RollInTheHole_Vita
 			
 			// Speed in physics units per second. With the horizontal defaults, 250 px / 4 s / 100
 			// = 0.625.
-			float a = (((translationInPixels_ / (duration_)) / kPhysicsPTMRatio));
+			float speed = (((translationInPixels_ / (duration_)) / kPhysicsPTMRatio));
 
 			if(direction_==Movingplatform.direction.kPlatformDirectionHorizontal)
 			{
 				this.Body.SetBodyStatic();
-				this.velocity_ = new Vector2(a, 0);
+				this.velocity_ = new Vector2(speed, 0);
 				this.finalPosition_ = this.origPosition_ +  new Vector2(translationInPixels_ / kPhysicsPTMRatio, 0);
 			}
 			else
@@ -92,7 +92,7 @@ namespace RollInTheHole_Vita
 				
 				this.Body.SetBodyKinematic();
 				this.Body.Mass= 20;
-				this.velocity_ = new Vector2(0, a);
+				this.velocity_ = new Vector2(0, speed);
 				this.finalPosition_ = this.origPosition_ +  new Vector2(0, translationInPixels_/kPhysicsPTMRatio);
 			}
 			// A huge elapsed time makes the first Update pass the reversal check at once. That

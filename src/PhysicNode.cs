@@ -318,15 +318,15 @@ namespace RollInTheHole_Vita
 				float angle1 = body1.rotation;
 				float angle2 = body2.rotation;
 				
-				Vector2 ancoor1 = currJoint.localAnchor1;
+				Vector2 anchor1 = currJoint.localAnchor1;
 				Vector2 anchor2 = currJoint.localAnchor2;
 
 				
 				
 				// Each local anchor is rotated by its body's angle and moved by its position,
 				// giving the anchor in world space.
-				Vector2 p1 = new Vector2(body1.position.X + (float)Math.Cos(angle1) * ancoor1.X - (float)Math.Sin(angle1) * ancoor1.Y 
-				                , body1.position.Y + (float)Math.Sin(angle1) * ancoor1.X + (float)Math.Cos(angle1) * ancoor1.Y);
+				Vector2 p1 = new Vector2(body1.position.X + (float)Math.Cos(angle1) * anchor1.X - (float)Math.Sin(angle1) * anchor1.Y 
+				                , body1.position.Y + (float)Math.Sin(angle1) * anchor1.X + (float)Math.Cos(angle1) * anchor1.Y);
 				
 				Vector2 p2 = new Vector2(body2.position.X + (float)Math.Cos(angle2) * anchor2.X - (float)Math.Sin(angle2) * anchor2.Y 
 				                , body2.position.Y + (float)Math.Sin(angle2) * anchor2.X + (float)Math.Cos(angle2) * anchor2.Y);

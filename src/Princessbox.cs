@@ -64,8 +64,8 @@ namespace RollInTheHole_Vita
             if (start == true)
             {
                 // The buffer is sized to the body count so every contact ID can fit.
-                uint[] size = new uint[_gameNode._physicNode.numBody];
-                int amount = _gameNode._physicNode.QueryContactTrigger(_bodyID, size);
+                uint[] contacts = new uint[_gameNode._physicNode.numBody];
+                int amount = _gameNode._physicNode.QueryContactTrigger(_bodyID, contacts);
 
                 if (amount >= 1)
                 {
@@ -73,7 +73,7 @@ namespace RollInTheHole_Vita
                     for (int i = 0; i < _gameNode._physicNode.numBody; i++)
                     {
 
-                        if (size[i] == Heroround.HEROROUND_BODY_ID)
+                        if (contacts[i] == Heroround.HEROROUND_BODY_ID)
                         {
                             // Clearing start stops all further contact checks, including enemy
                             // ones.
@@ -84,7 +84,7 @@ namespace RollInTheHole_Vita
                         
 
                         }
-                        else if (size[i] == Enemy.MALPA_BODY_ID)
+                        else if (contacts[i] == Enemy.MALPA_BODY_ID)
                         {
 
                             // start stays set; scaleEnemy moves the enemy's ID away, so this
@@ -98,7 +98,7 @@ namespace RollInTheHole_Vita
 
                                     // Finds the sibling that owns the touching body. The cast
                                     // assumes any body with the enemy ID is an Enemy.
-                                    if (((BodyNode)n)._bodyID == size[i])
+                                    if (((BodyNode)n)._bodyID == contacts[i])
                                     {
                                         ((Enemy)n).scaleEnemy(Body.Position);
                                       
@@ -190,15 +190,15 @@ namespace RollInTheHole_Vita
 
            // The portal swells to 1.1 over 0.6 with ease-out, shrinks to 0 over 0.7 with ease-in,
            // then holds for 1.5.
-           BRINENEXScaleTo ss1 = new BRINENEXScaleTo(1.1f, 0.6f, true);
-           ss1.Tween = (t) => Sce.PlayStation.HighLevel.GameEngine2D.Base.Math.PowEaseOut(t, 1);
+           BRINENEXScaleTo swell = new BRINENEXScaleTo(1.1f, 0.6f, true);
+           swell.Tween = (t) => Sce.PlayStation.HighLevel.GameEngine2D.Base.Math.PowEaseOut(t, 1);
 
-           BRINENEXScaleTo ss2 = new BRINENEXScaleTo(0.0f, 0.7f, true);
-           ss2.Tween = (t) => Sce.PlayStation.HighLevel.GameEngine2D.Base.Math.PowEaseIn(t, 1);
+           BRINENEXScaleTo shrink = new BRINENEXScaleTo(0.0f, 0.7f, true);
+           shrink.Tween = (t) => Sce.PlayStation.HighLevel.GameEngine2D.Base.Math.PowEaseIn(t, 1);
 
-           BRINENEXDelayTime p = new BRINENEXDelayTime(1.5f);
+           BRINENEXDelayTime hold = new BRINENEXDelayTime(1.5f);
 
-           BRINENEXSequence seq = BRINENEXSequence.Construct(new ActionBase[] { ss1, ss2, p });
+           BRINENEXSequence seq = BRINENEXSequence.Construct(new ActionBase[] { swell, shrink, hold });
 
            portal.RunAction(seq);
 
