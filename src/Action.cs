@@ -119,7 +119,7 @@ namespace RollInTheHole_Vita
 			float slice = 1.0f / _times;
 			//Find time of current "blink"
 			float m = t % slice;
-			Target.Visible = (m > slice / 2) ? true : false;
+			Target.Visible = m > slice / 2;
 		}
 		
 		public override Action Reverse ()

@@ -100,7 +100,7 @@ namespace RollInTheHole_Vita
 			this.timePast=duration_*10000000;
 			// Starts backwards on purpose. The first reversal in Update flips it to forward with
 			// dir = 1.
-			goingForward_ = (goingForward_)? false : true;
+			goingForward_ = !goingForward_;
 			
 			
 		}

@@ -521,7 +521,7 @@ namespace RollInTheHole_Vita
 		public void shootBullet(Object sender, Object data)
         {
 			int rayVis = (int)data;
-			rayVisible_ = (rayVis>0)?true:false;
+			rayVisible_ = rayVis>0;
 			if (rayVisible_) {
 				createRay();
 			} else {
