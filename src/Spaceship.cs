@@ -372,9 +372,9 @@ namespace RollInTheHole_Vita
 							
 							if ((goingForward_) && (updateShipInterval > ((duration_/durMultip)*1.5f)))
 							{
-								var rotateBy1 = new RotateTo(new Vector2 ((float)System.Math.Cos (Math.Deg2Rad (7.0f)), (float)System.Math.Sin (Math.Deg2Rad (7.0f))), 1);
-								rotateBy1.Tween = (t)=>Math.Linear(t);
-								_sprite.RunAction(rotateBy1);
+								var rotateTo = new RotateTo(new Vector2 ((float)System.Math.Cos (Math.Deg2Rad (7.0f)), (float)System.Math.Sin (Math.Deg2Rad (7.0f))), 1);
+								rotateTo.Tween = (t)=>Math.Linear(t);
+								_sprite.RunAction(rotateTo);
 								
 								
 								animFrames(31, 24);
@@ -385,9 +385,9 @@ namespace RollInTheHole_Vita
 							}
 							else if ((!goingForward_) && (updateShipInterval > ((duration_/durMultip)*1.5f)))
 							{
-								var rotateBy1 = new RotateTo(new Vector2 ((float)System.Math.Cos (Math.Deg2Rad (-7)), (float)System.Math.Sin (Math.Deg2Rad (-7))), 1);
-								rotateBy1.Tween = (t)=>Math.Linear(t);
-								_sprite.RunAction(rotateBy1);
+								var rotateTo = new RotateTo(new Vector2 ((float)System.Math.Cos (Math.Deg2Rad (-7)), (float)System.Math.Sin (Math.Deg2Rad (-7))), 1);
+								rotateTo.Tween = (t)=>Math.Linear(t);
+								_sprite.RunAction(rotateTo);
 								
 								animFrames(24, 31);
 								
@@ -436,9 +436,9 @@ namespace RollInTheHole_Vita
 			
 			if (goingForward_)
 			{
-				var rotateBy1 = new RotateTo(new Vector2 ((float)System.Math.Cos (Math.Deg2Rad (7.0f)), (float)System.Math.Sin (Math.Deg2Rad (7.0f))), 1);
-				rotateBy1.Tween = (t)=>Math.Linear(t);
-				_sprite.RunAction(rotateBy1);
+				var rotateTo = new RotateTo(new Vector2 ((float)System.Math.Cos (Math.Deg2Rad (7.0f)), (float)System.Math.Sin (Math.Deg2Rad (7.0f))), 1);
+				rotateTo.Tween = (t)=>Math.Linear(t);
+				_sprite.RunAction(rotateTo);
 								
 				animFrames(31, 24);
 								
@@ -448,9 +448,9 @@ namespace RollInTheHole_Vita
 			}
 			else if (!goingForward_)
 			{
-				var rotateBy1 = new RotateTo(new Vector2 ((float)System.Math.Cos (Math.Deg2Rad (-7)), (float)System.Math.Sin (Math.Deg2Rad (-7))), 1);
-				rotateBy1.Tween = (t)=>Math.Linear(t);
-				_sprite.RunAction(rotateBy1);
+				var rotateTo = new RotateTo(new Vector2 ((float)System.Math.Cos (Math.Deg2Rad (-7)), (float)System.Math.Sin (Math.Deg2Rad (-7))), 1);
+				rotateTo.Tween = (t)=>Math.Linear(t);
+				_sprite.RunAction(rotateTo);
 				
 				animFrames(24, 31);
 				
@@ -503,14 +503,14 @@ namespace RollInTheHole_Vita
 			var delay1 = new DelayTime(period/2 * rayFrequency_);
 			var delay2 = new DelayTime(period/2 * rayDuration_);
 			
-			var call = new CallFuncND(shootBullet, 1);
-			var call2 = new CallFuncND(shootBullet, 0);
+			var armRay = new CallFuncND(switchRay, 1);
+			var disarmRay = new CallFuncND(switchRay, 0);
 			var seqScaleIn = Sequence.Construct(fadein, scaleIn);
 			// The trigger turns on 5.5 s in, just after the beam has fully appeared.
-			var spaIn = new Spawn(seqScaleIn, Sequence.Construct(new DelayTime(period*0.55f), call));
+			var spaIn = new Spawn(seqScaleIn, Sequence.Construct(new DelayTime(period*0.55f), armRay));
 			var seqScaleOut = Sequence.Construct(scaleOut, fadeout);
 			// The trigger turns off 1.25 s into the fade-out.
-			var spaOut = new Spawn(seqScaleOut, Sequence.Construct(new DelayTime(period*0.25f), call2));
+			var spaOut = new Spawn(seqScaleOut, Sequence.Construct(new DelayTime(period*0.25f), disarmRay));
 			ActionManager.Instance.AddAction(new RepeatForever(new Sequence(spaIn, new Sequence(delay2, new Sequence(spaOut, delay1)))), ray_);
 		}
 		
@@ -518,7 +518,7 @@ namespace RollInTheHole_Vita
 		/// Callback for CallFuncND; data must be a boxed int, where a value above 0 arms the ray
 		/// and anything else disarms it.
 		/// </summary>
-		public void shootBullet(Object sender, Object data)
+		public void switchRay(Object sender, Object data)
         {
 			int rayVis = (int)data;
 			rayVisible_ = rayVis>0;
