@@ -11,7 +11,7 @@ namespace RollInTheHole_Vita
 		public SpriteUV baseSprite;
 
 		private Vector2 movingPlatformDistance;
-		private PhysicsBody movingPlatformId;
+		private PhysicsBody movingPlatformBody;
 
 		/// <summary>
 		/// Finds a moving platform whose box holds this decoration's position and stores the
@@ -24,14 +24,14 @@ namespace RollInTheHole_Vita
 				if (this._gameNode.gameNodeScreen.Children[i] is Movingplatform) {
 					PhysicsBody body = ((Movingplatform)this._gameNode.gameNodeScreen.Children[i]).Body;
 					Vector2 bodyPos = body.position;
-					Vector2 superBodyPos = this.Body.Position;
+					Vector2 decorationPos = this.Body.Position;
 					Vector2 bodySize = body.Width;
 
 
 					// The box spans X from the platform position to position plus width, and Y
 					// downward from the position by its height.
-					if (body != this.Body && superBodyPos.X <= bodyPos.X + bodySize.X && superBodyPos.X >= bodyPos.X && superBodyPos.Y <= bodyPos.Y && superBodyPos.Y >= bodyPos.Y - bodySize.Y) {
-						movingPlatformId = body;
+					if (body != this.Body && decorationPos.X <= bodyPos.X + bodySize.X && decorationPos.X >= bodyPos.X && decorationPos.Y <= bodyPos.Y && decorationPos.Y >= bodyPos.Y - bodySize.Y) {
+						movingPlatformBody = body;
 						movingPlatformDistance = body.Position - this.Body.Position;
 					}
 				}
@@ -51,17 +51,17 @@ namespace RollInTheHole_Vita
 
 		~Decoration()
 		{
-			movingPlatformId = null;
+			movingPlatformBody = null;
 		}
 
 		public override void Update (float dt)
 		{
 			base.Update (dt);
 
-			if (movingPlatformId != null) {
+			if (movingPlatformBody != null) {
 				// Follows the platform: physics units are scaled to pixels, then shifted by half
 				// the viewport to undo the centring done in setParameters.
-				this._sprite.Position = new Vector2 (movingPlatformId.Position.X * OPENGLSCALE_TRANSLATE - movingPlatformDistance.X * OPENGLSCALE_TRANSLATE + Director.Instance.GL.Context.GetViewport().Width / 2, (movingPlatformId.Position.Y - movingPlatformDistance.Y) * OPENGLSCALE_TRANSLATE + Director.Instance.GL.Context.GetViewport().Height / 2);
+				this._sprite.Position = new Vector2 (movingPlatformBody.Position.X * OPENGLSCALE_TRANSLATE - movingPlatformDistance.X * OPENGLSCALE_TRANSLATE + Director.Instance.GL.Context.GetViewport().Width / 2, (movingPlatformBody.Position.Y - movingPlatformDistance.Y) * OPENGLSCALE_TRANSLATE + Director.Instance.GL.Context.GetViewport().Height / 2);
 			} else {
 				this._sprite.Position = new Vector2 (this.Body.Position.X * OPENGLSCALE_TRANSLATE + Director.Instance.GL.Context.GetViewport().Width / 2, this.Body.Position.Y * OPENGLSCALE_TRANSLATE + Director.Instance.GL.Context.GetViewport().Height / 2);
 			}

@@ -15,7 +15,7 @@ namespace RollInTheHole_Vita
 	{
 		private bool start = false;
 		private float delta;
-		private int n;
+		private int bobDirection;
 		private bool triggered = false;
 		private bool enemyTriggered = false;
 		
@@ -52,9 +52,9 @@ namespace RollInTheHole_Vita
 			// Starting bob direction is random, so nearby stars drift out of phase.
 			int d = r.Next(10);
 			if(d%10 < 5)
-				this.n = 1;
+				this.bobDirection = 1;
 			else
-				this.n = -1;
+				this.bobDirection = -1;
 		}
 		
 		public override void Update(float dt)
@@ -70,10 +70,10 @@ namespace RollInTheHole_Vita
 				if(delta > 2.0f)
 				{
 					delta = 0.0f;
-					this.n *= -1;
+					this.bobDirection *= -1;
 				}
 								
-				base.Position = new Vector2(base.Position.X, base.Position.Y + this.n * (1.0f-delta) * (-0.5f * (float)Math.Cos(Math.PI * dt) - 1) / 6);
+				base.Position = new Vector2(base.Position.X, base.Position.Y + this.bobDirection * (1.0f-delta) * (-0.5f * (float)Math.Cos(Math.PI * dt) - 1) / 6);
 				// The result buffer holds one entry per body, so every body touching the trigger
 				// can be listed.
 				uint[] queryContactTriggerResults = new uint[_gameNode._physicNode.numBody];
