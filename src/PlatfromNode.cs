@@ -121,7 +121,7 @@ namespace RollInTheHole_Vita
 				Vector2 size = new Vector2 (0, 0);
 				// Body units are scaled by 10 to get pixels, so a body 16 wide gives 160 pixels
 				// and 5 tiles.
-				float pixelSize = 10;
+				float pixelSize = OPENGLSCALE_TRANSLATE;
 
 				size.X = this.Body.Width.X * pixelSize;
 				size.Y = this.Body.Width.Y * pixelSize;
