@@ -204,7 +204,6 @@ namespace RollInTheHole_Vita
 		public override void  Start()
 		{
 			base.Start();
-			Target = Target;
 			// The inner action is bound to the node this wrapper runs on, so both act on the same
 			// target.
 			other.Target = this.Target;
