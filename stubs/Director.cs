@@ -176,7 +176,7 @@ namespace Sce.PlayStation.HighLevel.GameEngine2D
 		/// <summary>One frame with the finger put down, lifted or (while held) moved at a pixel.</summary>
 		private void Finger(Vector2 at, TouchStatus status)
 		{
-			finger = status == TouchStatus.Up ? (Vector2?)null : at;
+			finger = status == TouchStatus.Up ? null : at;
 			Host.Touches = new List<TouchData> { Touch(at, status) };
 			Frame();
 		}
