@@ -10,7 +10,7 @@ namespace RollInTheHole_Vita
 		/// Holds the in-memory copy of the save; it stays null until CreateSaveData or LoadData
 		/// runs, and every Save method and getter below reads it without a null check.
 		/// </summary>
-		public static Common.SavaGameData tempData = null;	
+		public static Common.SavaGameData saveData = null;	
 		private static Random random = new Random();
 		
 		public enum GameState
@@ -73,18 +73,18 @@ namespace RollInTheHole_Vita
 			serializer.Serialize(file, temp);		
 			file.Close();	
 			
-			tempData = temp;
+			saveData = temp;
 		}
 		
 		public static void SaveOpenWorld(int world){
 			// Only moves forward, and writes the file only when the world number rises. World 2
 			// unlocks its first level at index (2-1)*24 = 24.
-			if(world > tempData.openedWorlds){
-				tempData.openedWorlds = (uint)world;
-				tempData.scores[(world-1)*GameConstants.LEVELS_PER_WORLD] = 1;
+			if(world > saveData.openedWorlds){
+				saveData.openedWorlds = (uint)world;
+				saveData.scores[(world-1)*GameConstants.LEVELS_PER_WORLD] = 1;
 				System.IO.Stream file = new System.IO.FileStream(SAVE_FILE, System.IO.FileMode.Create);
 				XmlSerializer serializer = new XmlSerializer(typeof(Common.SavaGameData));
-				serializer.Serialize(file, tempData);		
+				serializer.Serialize(file, saveData);		
 				file.Close();
 			}
 		}
@@ -93,13 +93,13 @@ namespace RollInTheHole_Vita
 		/// The file is rewritten even when the stored value does not change.
 		/// </summary>
 		public static void SaveCreditsStars(uint stars){
-			if(stars > tempData.creditsStars){
-				tempData.creditsStars = stars;
+			if(stars > saveData.creditsStars){
+				saveData.creditsStars = stars;
 			}
 			
 			System.IO.Stream file = new System.IO.FileStream(SAVE_FILE, System.IO.FileMode.Create);
 			XmlSerializer serializer = new XmlSerializer(typeof(Common.SavaGameData));
-			serializer.Serialize(file, tempData);		
+			serializer.Serialize(file, saveData);		
 			file.Close();
 		}
 		
@@ -107,14 +107,14 @@ namespace RollInTheHole_Vita
 			Console.WriteLine("==SaveScoreOnLevel()==");
 			
 			// Only unlocks the level and never stores the score. Level 0 would index -1.
-			if(level < 73 && tempData.scores[level-1] < 1)
-				tempData.scores[level-1] = 1;
+			if(level < 73 && saveData.scores[level-1] < 1)
+				saveData.scores[level-1] = 1;
 			
 
 			
 			System.IO.Stream file = new System.IO.FileStream(SAVE_FILE, System.IO.FileMode.Create);
 			XmlSerializer serializer = new XmlSerializer(typeof(Common.SavaGameData));
-			serializer.Serialize(file, tempData);		
+			serializer.Serialize(file, saveData);		
 			file.Close();
 			
 		}
@@ -122,25 +122,25 @@ namespace RollInTheHole_Vita
 		public static void SaveScoreAndIceOnLevel(uint score, uint level, uint ice){
 			Console.WriteLine("==SaveScoreAndIceOnLevel()==");
 			
-			if(score > tempData.scores[level-1])
-				tempData.scores[level-1] = score;
-			if(ice > tempData.starsCollected[level-1])
-				tempData.starsCollected[level-1] = ice;
+			if(score > saveData.scores[level-1])
+				saveData.scores[level-1] = score;
+			if(ice > saveData.starsCollected[level-1])
+				saveData.starsCollected[level-1] = ice;
 			
 			// Unlocks the next level. The index is the 1-based level number used as a 0-based
 			// index, so level 1 sets scores[1], which is level 2.
-			if(tempData.scores[level] < 1) tempData.scores[level] = 1;
+			if(saveData.scores[level] < 1) saveData.scores[level] = 1;
 			
 			// Finishing level 25 or 49 opens world 2 or 3. These numbers are not derived from
 			// LEVELS_PER_WORLD.
-			if(level == 25 && tempData.openedWorlds < 2)
-				tempData.openedWorlds = 2;
+			if(level == 25 && saveData.openedWorlds < 2)
+				saveData.openedWorlds = 2;
 			else if(level == 49)
-				tempData.openedWorlds = 3;
+				saveData.openedWorlds = 3;
 			
 			System.IO.Stream file = new System.IO.FileStream(SAVE_FILE, System.IO.FileMode.Create);
 			XmlSerializer serializer = new XmlSerializer(typeof(Common.SavaGameData));
-			serializer.Serialize(file, tempData);		
+			serializer.Serialize(file, saveData);		
 			file.Close();
 		}
 		
@@ -150,30 +150,30 @@ namespace RollInTheHole_Vita
 			// first.
 			System.IO.Stream file = new System.IO.FileStream(SAVE_FILE, System.IO.FileMode.Open);
 			XmlSerializer serializer = new XmlSerializer(typeof(Common.SavaGameData));
-			tempData = (Common.SavaGameData)serializer.Deserialize(file);		
+			saveData = (Common.SavaGameData)serializer.Deserialize(file);		
 			file.Close();
 			
-			return tempData;
+			return saveData;
 
 		}
 		
 		public static void SaveControls(Hud.ControlType controls){
 			Console.WriteLine("==SaveControls()==");
 			if(controls == Hud.ControlType.TOUCH){
-				tempData.touchOn = 1;
+				saveData.touchOn = 1;
 			}
 			else{
-				tempData.touchOn = 0;
+				saveData.touchOn = 0;
 			}
 			
 			System.IO.Stream file = new System.IO.FileStream(SAVE_FILE, System.IO.FileMode.Create);
 			XmlSerializer serializer = new XmlSerializer(typeof(Common.SavaGameData));
-			serializer.Serialize(file, tempData);		
+			serializer.Serialize(file, saveData);		
 			file.Close();
 		}
 		
 		public static Hud.ControlType ControlsType(){
-			if(tempData.touchOn == 1){
+			if(saveData.touchOn == 1){
 				return Hud.ControlType.TOUCH;
 			}
 			else{
@@ -182,7 +182,7 @@ namespace RollInTheHole_Vita
 		}
 		
 		public static bool IsMusicOn(){
-			if(tempData.musicOn == 1){
+			if(saveData.musicOn == 1){
 				return true;
 			}
 			else{
@@ -194,22 +194,22 @@ namespace RollInTheHole_Vita
 			uint stars = 0;
 			// Sums all 73 slots, including the spare one.
 			for(int i = 0; i < 73; i++){
-				stars += tempData.starsCollected[i];	
+				stars += saveData.starsCollected[i];	
 			}
 			return stars;
 		}
 		
 		public static void SaveMusic(bool isOn){
 			if(isOn == true){
-				tempData.musicOn = 1;
+				saveData.musicOn = 1;
 			}
 			else{
-				tempData.musicOn = 0;
+				saveData.musicOn = 0;
 			}
 			
 			System.IO.Stream file = new System.IO.FileStream(SAVE_FILE, System.IO.FileMode.Create);
 			XmlSerializer serializer = new XmlSerializer(typeof(Common.SavaGameData));
-			serializer.Serialize(file, tempData);		
+			serializer.Serialize(file, saveData);		
 			file.Close();
 			
 		}

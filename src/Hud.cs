@@ -973,7 +973,7 @@ namespace RollInTheHole_Vita
             // the popups and the time counter update for display, so the saved value and the shown
             // value are computed separately.
             int levelScore = 700 * gameNode.Score;
-			int oldScore = (int) Common.tempData.scores[(gameNode.worldNumber - 1) * GameConstants.LEVELS_PER_WORLD + gameNode.levelNumber - 1];
+			int oldScore = (int) Common.saveData.scores[(gameNode.worldNumber - 1) * GameConstants.LEVELS_PER_WORLD + gameNode.levelNumber - 1];
 			
             time = gameNode.Time;
             timeSprCurrentTime = 0;

@@ -180,7 +180,7 @@ namespace RollInTheHole_Vita
 			for (int i = 0; i < GameConstants.LEVELS_PER_WORLD; i++) {
 				// Scores are stored flat across all worlds, indexed by (world - 1) *
 				// LEVELS_PER_WORLD + level index. A score above zero shows an unlocked button.
-				if (Common.tempData.scores [GameConstants.LEVELS_PER_WORLD * (_world - 1) + i] > 0) {
+				if (Common.saveData.scores [GameConstants.LEVELS_PER_WORLD * (_world - 1) + i] > 0) {
 					levelsButton [i] = new BRINENEXButton ("ikona-01a");
 					levelsButton [i].TAG = i;
 					// Each step of col or row adds 110 or 100 pixels, because both advance by 2.
@@ -197,7 +197,7 @@ namespace RollInTheHole_Vita
 					
 					levelsNode.AddChild (num, 100);
 					
-					uint starNum = Common.tempData.starsCollected [GameConstants.LEVELS_PER_WORLD * (_world - 1) + i];
+					uint starNum = Common.saveData.starsCollected [GameConstants.LEVELS_PER_WORLD * (_world - 1) + i];
 					
 					// Candies are placed left, centre and right under the button. Only counts 0 to
 					// 3 get positions; any further ones stay at the default position.

@@ -128,7 +128,7 @@ namespace RollInTheHole_Vita
 			starsLabel.Position = new Vector2 (WIDTH / 2f, 20f); 
 			// The displayed total is collected lollipops plus credit stars, the same sum used for
 			// unlocking.
-			starsLabel.Text= Strings.StringsCache["Total"]+": "+(Common.TotalStars()+Common.tempData.creditsStars).ToString();
+			starsLabel.Text= Strings.StringsCache["Total"]+": "+(Common.TotalStars()+Common.saveData.creditsStars).ToString();
 			// Shifts the label left by a quarter of its own width and down 10 px from the
 			// top-centre anchor.
 			starsLabel.Position -= new Vector2(starsLabel.GetlContentLocalBounds().Size.X/4f,10f);
@@ -442,7 +442,7 @@ namespace RollInTheHole_Vita
 				_planets[i].Scale = GameConstants.GLOBAL_SCALE;
 				// openedWorlds is a count of open worlds, so planet i is locked while i+1 exceeds
 				// it. Only locked planets get an entry in lockedSpr; the others stay null.
-				if(i+1>Common.tempData.openedWorlds){
+				if(i+1>Common.saveData.openedWorlds){
 					lockedSpr[i] = new BRINENEXButton("unlock_world");
 					lockedSpr[i].Position = _planets [i].Position;
 					lockedSpr[i].Scale = GameConstants.GLOBAL_SCALE;
@@ -855,7 +855,7 @@ namespace RollInTheHole_Vita
 			// A world opens when its index is past openedWorlds and the combined total reaches
 			// index*40. For example, world 2 (index 2) needs 80. The same total is shown at the
 			// top of the screen and on the lock label.
-			if ((currentPlanet + 1 > Common.tempData.openedWorlds) && (Common.TotalStars() + Common.tempData.creditsStars)>=(currentPlanet)*40f) {
+			if ((currentPlanet + 1 > Common.saveData.openedWorlds) && (Common.TotalStars() + Common.saveData.creditsStars)>=(currentPlanet)*40f) {
 				
 				if(lockedSpr[currentPlanet]!=null){
 
