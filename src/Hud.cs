@@ -50,8 +50,8 @@ namespace RollInTheHole_Vita
         public bool summaryShowed = false;
         private SpriteUV summaryBackground;
         private float time;
-        private float timeSprCurrentTime;
-        private float timeSumaryStep;
+        private float timeCounter;
+        private float timeCounterStep;
         private Label summaryText;
 		private Label summaryValue;
 		private int levelScore;
@@ -385,9 +385,9 @@ namespace RollInTheHole_Vita
 			gameNode._state = GameNode.GameState.PAUSED;
 			
 			createTutorialBackground();
-			BRINENEXButton button = new BRINENEXButton("small_button");
-            button.Position = new PVector2(-100, -200);
-            button.Clicked += delegate
+			BRINENEXButton controlsButton = new BRINENEXButton("small_button");
+            controlsButton.Position = new PVector2(-100, -200);
+            controlsButton.Clicked += delegate
             {
 				// The tutorial button switches between the two demos and stores the choice at
 				// once, so the pause menu toggle and later levels use it.
@@ -425,14 +425,14 @@ namespace RollInTheHole_Vita
 					tutorialText.Text = Strings.StringsCache["Touch_Tutorial"];
 				}
             };
-            _tutorialNode.AddChild(button,1);
+            _tutorialNode.AddChild(controlsButton,1);
 			
             touchSprite = SpriteLoader.Create("touch");
             touchSprite.CenterSprite(new PVector2(1.3f, 0.5f));
-            button.AddChild(touchSprite);
+            controlsButton.AddChild(touchSprite);
             tiltSprite = SpriteLoader.Create("tilt");
             tiltSprite.CenterSprite(new PVector2(-0.1f, 0.5f));
-            button.AddChild(tiltSprite);
+            controlsButton.AddChild(tiltSprite);
 			
 			if (Common.ControlsType() == ControlType.TOUCH) {
 				tiltSprite.Color = new PVector4 (120.0f/255,120.0f/255,120.0f/255,200.0f/255);
@@ -440,9 +440,9 @@ namespace RollInTheHole_Vita
 		        touchSprite.Color = new PVector4 (120.0f/255,120.0f/255,120.0f/255,200.0f/255);
 	        }
 			
-			BRINENEXButton button2 = new BRINENEXButton("small_button");
-            button2.Position = new PVector2(100, -200);
-            button2.Clicked += delegate
+			BRINENEXButton continueButton = new BRINENEXButton("small_button");
+            continueButton.Position = new PVector2(100, -200);
+            continueButton.Clicked += delegate
             {
 				showedInGameMenu = false;
             	// Continue removes the whole tutorial and resumes play. It also clears
@@ -453,13 +453,13 @@ namespace RollInTheHole_Vita
 				sprite.Visible = false;
                 sprite.RemoveChild(this, true);
             };
-            _tutorialNode.AddChild(button2,1);
+            _tutorialNode.AddChild(continueButton,1);
 			
 			
 			
-            SpriteUV buttonSprite2 = SpriteLoader.Create("continue");
-            buttonSprite2.CenterSprite();
-            button2.AddChild(buttonSprite2);
+            SpriteUV continueSprite = SpriteLoader.Create("continue");
+            continueSprite.CenterSprite();
+            continueButton.AddChild(continueSprite);
 			
 			tut = SpriteLoader.Create("tutek_tlo");
             tut.CenterSprite();
@@ -691,9 +691,9 @@ namespace RollInTheHole_Vita
 			
 			createBackground();
 			 
-            BRINENEXButton button = new BRINENEXButton("small_button");
-            button.Position = new PVector2(0, 110);
-            button.Clicked += delegate
+            BRINENEXButton continueButton = new BRINENEXButton("small_button");
+            continueButton.Position = new PVector2(0, 110);
+            continueButton.Clicked += delegate
             {
 				// Resuming sets the labels to fully transparent, which ends their visibility for
 				// the rest of the level.
@@ -717,31 +717,31 @@ namespace RollInTheHole_Vita
 					Schedule(FadeTo_1);
 				}
             };
-            backgroundNode.AddChild(button,5);
+            backgroundNode.AddChild(continueButton,5);
 			
-            SpriteUV buttonSprite = SpriteLoader.Create("continue");
-            buttonSprite.CenterSprite();
-            button.AddChild(buttonSprite);
-			
-			
+            SpriteUV continueSprite = SpriteLoader.Create("continue");
+            continueSprite.CenterSprite();
+            continueButton.AddChild(continueSprite);
 			
 			
-			BRINENEXButton button2 = new BRINENEXButton("small_button");
-            button2.Clicked += delegate
+			
+			
+			BRINENEXButton nextLevelButton = new BRINENEXButton("small_button");
+            nextLevelButton.Clicked += delegate
             {
                 gameNode.nextLevel();
             };
-            button2.Position = new PVector2(0, 35);
-            backgroundNode.AddChild(button2, 5);
+            nextLevelButton.Position = new PVector2(0, 35);
+            backgroundNode.AddChild(nextLevelButton, 5);
 
-            SpriteUV buttonSprite2 = SpriteLoader.Create("next_level");
-            buttonSprite2.CenterSprite();
-            button2.AddChild(buttonSprite2);
+            SpriteUV nextLevelSprite = SpriteLoader.Create("next_level");
+            nextLevelSprite.CenterSprite();
+            nextLevelButton.AddChild(nextLevelSprite);
 			
 			
 			
-			BRINENEXButton button3 = new BRINENEXButton("small_button");
-            button3.Clicked += delegate
+			BRINENEXButton levelSelectButton = new BRINENEXButton("small_button");
+            levelSelectButton.Clicked += delegate
             {
 				// Every HUD child is removed before the scene change, so the HUD must not be used
 				// after this click.
@@ -754,12 +754,12 @@ namespace RollInTheHole_Vita
 				}
 				System.GC.Collect();
             };
-            button3.Position = new PVector2(0, -115);
-            backgroundNode.AddChild(button3, 5);
+            levelSelectButton.Position = new PVector2(0, -115);
+            backgroundNode.AddChild(levelSelectButton, 5);
 
-            SpriteUV buttonSprite3 = SpriteLoader.Create("level_select");
-            buttonSprite3.CenterSprite();
-            button3.AddChild(buttonSprite3);
+            SpriteUV levelSelectSprite = SpriteLoader.Create("level_select");
+            levelSelectSprite.CenterSprite();
+            levelSelectButton.AddChild(levelSelectSprite);
 			
 			// The menu's own icons, so the tutorial's fields keep pointing at the tutorial's.
 			SpriteUV touchSprite = null, tiltSprite = null;
@@ -767,9 +767,9 @@ namespace RollInTheHole_Vita
 			
 			
 			
-			BRINENEXButton button4 = new BRINENEXButton("small_button");
-            button4.Position = new PVector2(0, -40);
-            button4.Clicked += delegate
+			BRINENEXButton controlsButton = new BRINENEXButton("small_button");
+            controlsButton.Position = new PVector2(0, -40);
+            controlsButton.Clicked += delegate
             {
 				// The toggle reads the saved setting rather than _controlType, so it flips
 				// whatever was last stored, including a choice made in the tutorial.
@@ -787,13 +787,13 @@ namespace RollInTheHole_Vita
                     touchSprite.Color = Colors.White;
 				}
             };
-            backgroundNode.AddChild(button4, 5);
+            backgroundNode.AddChild(controlsButton, 5);
             touchSprite = SpriteLoader.Create("touch");
             touchSprite.CenterSprite(new PVector2(1.3f, 0.5f));
-            button4.AddChild(touchSprite);
+            controlsButton.AddChild(touchSprite);
             tiltSprite = SpriteLoader.Create("tilt");
             tiltSprite.CenterSprite(new PVector2(-0.1f, 0.5f));
-            button4.AddChild(tiltSprite);
+            controlsButton.AddChild(tiltSprite);
             if (Common.ControlsType() == ControlType.TOUCH)
             {
                 tiltSprite.Color = new PVector4(120.0f / 255, 120.0f / 255, 120.0f / 255, 200.0f / 255);
@@ -976,20 +976,20 @@ namespace RollInTheHole_Vita
 			int oldScore = (int) Common.saveData.scores[(gameNode.worldNumber - 1) * GameConstants.LEVELS_PER_WORLD + gameNode.levelNumber - 1];
 			
             time = gameNode.Time;
-            timeSprCurrentTime = 0;
+            timeCounter = 0;
             // Time bonus: the counter runs from 0 to 3000/time in 20 equal steps, adding
             // floor(counter)/5 at each step. For time = 30 the target is 100 and the step is 5, so
             // the steps add 1, 2, ..., 20.
-            timeSumaryStep = ((3000 / time) / 20);
-            for (; timeSprCurrentTime < (3000 / time); )
+            timeCounterStep = ((3000 / time) / 20);
+            for (; timeCounter < (3000 / time); )
             {
-                timeSprCurrentTime += timeSumaryStep;
-                levelScore += (int)(timeSprCurrentTime)/5;
+                timeCounter += timeCounterStep;
+                levelScore += (int)(timeCounter)/5;
             }
             // The step that reaches the target adds nothing in the animated summaryTime, so its
             // share is taken back here to keep the saved score equal to the shown one. For time =
             // 30 the bonus is 210 - 20 = 190, giving 700 * stars + 190.
-            levelScore -= (int)(timeSprCurrentTime)/5;
+            levelScore -= (int)(timeCounter)/5;
 			SoundSystem.PlaySound("score");
 
 			if (save) {
@@ -1016,9 +1016,9 @@ namespace RollInTheHole_Vita
             summaryBackground.Position = new PVector2(WIDTH / 2, HEIGHT / 2);
             summaryBackground.CenterSprite();
 
-            BRINENEXButton button2 = new BRINENEXButton("small_button");
-            button2.Position = PVector2.Zero;
-            button2.Clicked += delegate
+            BRINENEXButton levelSelectButton = new BRINENEXButton("small_button");
+            levelSelectButton.Position = PVector2.Zero;
+            levelSelectButton.Clicked += delegate
             {
 				// hide all onscreen
 				RemoveAllChildren(true);
@@ -1028,41 +1028,41 @@ namespace RollInTheHole_Vita
 				}
 				System.GC.Collect();
             };
-            summaryBackground.AddChild(button2);
+            summaryBackground.AddChild(levelSelectButton);
 
-            SpriteUV levelSelect = SpriteLoader.Create("level_select");
-            levelSelect.CenterSprite();
-            button2.AddChild(levelSelect);
+            SpriteUV levelSelectSprite = SpriteLoader.Create("level_select");
+            levelSelectSprite.CenterSprite();
+            levelSelectButton.AddChild(levelSelectSprite);
 			
 			
 			
 			
-			BRINENEXButton button3 = new BRINENEXButton("small_button");
-            button3.Position = new PVector2(0, -67.5f);
-            button3.Clicked += delegate
+			BRINENEXButton replayButton = new BRINENEXButton("small_button");
+            replayButton.Position = new PVector2(0, -67.5f);
+            replayButton.Clicked += delegate
             {
 				gameNode.restartLevel();
             };
-            summaryBackground.AddChild(button3);
+            summaryBackground.AddChild(replayButton);
 
-            SpriteUV replay = SpriteLoader.Create("replay");
-            replay.CenterSprite();
-            button3.AddChild(replay);
+            SpriteUV replaySprite = SpriteLoader.Create("replay");
+            replaySprite.CenterSprite();
+            replayButton.AddChild(replaySprite);
 			
 			
 			
 			
-			BRINENEXButton button4 = new BRINENEXButton("small_button");
-            button4.Position = new PVector2(0, -135f);
-            button4.Clicked += delegate
+			BRINENEXButton nextLevelButton = new BRINENEXButton("small_button");
+            nextLevelButton.Position = new PVector2(0, -135f);
+            nextLevelButton.Clicked += delegate
             {
 				gameNode.nextLevel();
             };
-            summaryBackground.AddChild(button4);
+            summaryBackground.AddChild(nextLevelButton);
 
-            SpriteUV buttonNext = SpriteLoader.Create("next_level");
-            buttonNext.CenterSprite();
-            button4.AddChild(buttonNext);
+            SpriteUV nextLevelSprite = SpriteLoader.Create("next_level");
+            nextLevelSprite.CenterSprite();
+            nextLevelButton.AddChild(nextLevelSprite);
 			
 			
             summaryText = new Label();
@@ -1110,10 +1110,10 @@ namespace RollInTheHole_Vita
 				}
             }
 			
-            timeSprCurrentTime = 0;
+            timeCounter = 0;
             // These are the same start and step the loop above used, so each summaryTime call
             // below reproduces one loop step on screen.
-            timeSumaryStep = ((3000 / gameNode.Time) / 20);
+            timeCounterStep = ((3000 / gameNode.Time) / 20);
             CallFuncN myActionTimeSummary = new CallFuncN(this.summaryTime);
             // The time count starts after the stars have popped in. The stars fire at 5, 10, 15,
             // ... (5 * i + 5), and 5.4 per star starts the count just after the last one.
@@ -1162,10 +1162,10 @@ namespace RollInTheHole_Vita
         private void summaryTime(object sender)
         {
 			SoundSystem.PlaySound("counter -");
-            timeSprCurrentTime += timeSumaryStep;
+            timeCounter += timeCounterStep;
             // The call that reaches the target only shows the final score and never adds its step.
             // This matches the subtraction in levelSummary.
-            if (timeSprCurrentTime >= (3000 / time))
+            if (timeCounter >= (3000 / time))
             {
 				summaryText.Position += new PVector2 (summaryText.GetlContentLocalBounds().Size.X/2, 0f);
 				summaryText.Text = Strings.StringsCache["Final_Score"];
@@ -1185,7 +1185,7 @@ namespace RollInTheHole_Vita
             }
             else
             {
-                levelScore += (int)(timeSprCurrentTime)/5;
+                levelScore += (int)(timeCounter)/5;
 				
 				summaryText.Position += new PVector2 (summaryText.GetlContentLocalBounds().Size.X/2, 0f);
 				summaryText.Text = Strings.StringsCache["Time_Bonus"];
