@@ -254,7 +254,7 @@ namespace RollInTheHole_Vita
             {
                 intDirBullet = 1;
             }
-                CallFuncND shootBullet0 = new CallFuncND(shootBullet, intDirBullet);
+                CallFuncND fire = new CallFuncND(shootBullet, intDirBullet);
 
             int durTime = 2;
 
@@ -265,7 +265,7 @@ namespace RollInTheHole_Vita
 
                 Sequence s = new Sequence(new FadeIn(0f * durTime), 
                     new Sequence(new UltimateRotateTo(1.5f * durTime, Math.Deg2Rad(0)), 
-                        new Sequence(shootBullet0, 
+                        new Sequence(fire, 
                             new Sequence(new DelayTime(5f * durTime), 
                                 new Sequence(new Spawn(new UltimateRotateTo(1.5f * durTime, Math.Deg2Rad(-90)),
                                     new Sequence(new MoveBy(1.5f * durTime, new Vector2(0, -10)), hide)), 
@@ -300,7 +300,7 @@ namespace RollInTheHole_Vita
                 intDirBullet = -1;
             }
 
-            CallFuncND shootBullet0 = new CallFuncND(shootBullet, intDirBullet);
+            CallFuncND fire = new CallFuncND(shootBullet, intDirBullet);
 
             int durTime = 2;
                 gun_.FlipV = false;
@@ -311,7 +311,7 @@ namespace RollInTheHole_Vita
                 gun_.CenterSprite(new Vector2(1, 1));
 
                 Sequence s = new Sequence(new FadeIn(0f * durTime), new Sequence(new UltimateRotateTo(1.5f * durTime, Math.Deg2Rad(0)),
-                    new Sequence(shootBullet0, new Sequence(new DelayTime(5f * durTime), 
+                    new Sequence(fire, new Sequence(new DelayTime(5f * durTime), 
                         new Sequence(new Spawn( new UltimateRotateTo(1.5f * durTime, Math.Deg2Rad(90)),
                             new Sequence(new MoveBy(1.5f * durTime, new Vector2(0, -10)), hide)), new Sequence(new FadeOut(0f * durTime), 
                                 new Sequence(new UltimateRotateTo(0f * durTime, Math.Deg2Rad(90)),

@@ -529,32 +529,32 @@ namespace RollInTheHole_Vita
 		}
 		
 		private void startTutorialPandaBody() {
-			float time = 210;
+			float distance = 210;
 		    float rotateTime = 40;
 		
 		    // The panda's body and head slide 210 sideways and back, 40 each way. The body also
 		    // spins a full turn and back over the same time, so the head stays upright.
-		    Repeat actionSpriteTutMove = new Repeat(
+		    Repeat bodyMove = new Repeat(
 		         Sequence.Construct(
-		             new EaseSineInOut(new MoveBy(rotateTime, new PVector2(time, 0))),
-		             new EaseSineInOut(new MoveBy(rotateTime, new PVector2(-time, 0)))
+		             new EaseSineInOut(new MoveBy(rotateTime, new PVector2(distance, 0))),
+		             new EaseSineInOut(new MoveBy(rotateTime, new PVector2(-distance, 0)))
 		             ), 1000);
 		
-		     Repeat actionSpriteTutThrow = new Repeat(
+		     Repeat bodySpin = new Repeat(
 		         Sequence.Construct(
 		             new EaseSineInOut(new UltimateRotateBy(rotateTime, -2 * FMath.PI)),
 		             new EaseSineInOut(new UltimateRotateBy(rotateTime, 2 * FMath.PI))
 		             ), 1000);
 	
-		     Repeat actionSpriteTutThrow2 = new Repeat(
+		     Repeat headMove = new Repeat(
 		         Sequence.Construct(
-		             new EaseSineInOut(new MoveBy(rotateTime, new PVector2(time, 0))),
-		             new EaseSineInOut(new MoveBy(rotateTime, new PVector2(-time, 0)))
+		             new EaseSineInOut(new MoveBy(rotateTime, new PVector2(distance, 0))),
+		             new EaseSineInOut(new MoveBy(rotateTime, new PVector2(-distance, 0)))
 		             ), 1000);
 		
-		     ActionManager.Instance.AddAction(actionSpriteTutMove, pandaBodySprite);
-		     ActionManager.Instance.AddAction(actionSpriteTutThrow , pandaBodySprite);
-		     ActionManager.Instance.AddAction(actionSpriteTutThrow2 , pandaHeadSprite);
+		     ActionManager.Instance.AddAction(bodyMove, pandaBodySprite);
+		     ActionManager.Instance.AddAction(bodySpin , pandaBodySprite);
+		     ActionManager.Instance.AddAction(headMove , pandaHeadSprite);
 		}
 		
 		private void startTutorialTouchControl() {
@@ -578,7 +578,7 @@ namespace RollInTheHole_Vita
         }
 		
 		private void startTutorialTiltControl() {
-			float time = 210;
+			float distance = 210;
 		    float rotateTime = 40;
 		
 		    // The running panda actions are removed first. Otherwise the new ones would stack on
@@ -586,27 +586,27 @@ namespace RollInTheHole_Vita
 		    ActionManager.Instance.RemoveAllActionsForTarget(pandaBodySprite);
 		    ActionManager.Instance.RemoveAllActionsForTarget(pandaHeadSprite);
 		
-		    Repeat actionSpriteTutMove = new Repeat(
+		    Repeat bodyMove = new Repeat(
 		         Sequence.Construct(
-		             new EaseSineInOut(new MoveBy(rotateTime, new PVector2(time, 0))),
-		             new EaseSineInOut(new MoveBy(rotateTime, new PVector2(-time, 0)))
+		             new EaseSineInOut(new MoveBy(rotateTime, new PVector2(distance, 0))),
+		             new EaseSineInOut(new MoveBy(rotateTime, new PVector2(-distance, 0)))
 		             ), 1000);
 		
-		     Repeat actionSpriteTutThrow = new Repeat(
+		     Repeat bodySpin = new Repeat(
 		         Sequence.Construct(
 		             new EaseSineInOut(new UltimateRotateBy(rotateTime, -2 * FMath.PI)),
 		             new EaseSineInOut(new UltimateRotateBy(rotateTime, 2 * FMath.PI))
 		             ), 1000);
 	
-		     Repeat actionSpriteTutThrow2 = new Repeat(
+		     Repeat headMove = new Repeat(
 		         Sequence.Construct(
-		             new EaseSineInOut(new MoveBy(rotateTime, new PVector2(time, 0))),
-		             new EaseSineInOut(new MoveBy(rotateTime, new PVector2(-time, 0)))
+		             new EaseSineInOut(new MoveBy(rotateTime, new PVector2(distance, 0))),
+		             new EaseSineInOut(new MoveBy(rotateTime, new PVector2(-distance, 0)))
 		             ), 1000);
 		
-		     ActionManager.Instance.AddAction(actionSpriteTutMove, pandaBodySprite);
-		     ActionManager.Instance.AddAction(actionSpriteTutThrow , pandaBodySprite);
-		     ActionManager.Instance.AddAction(actionSpriteTutThrow2 , pandaHeadSprite);
+		     ActionManager.Instance.AddAction(bodyMove, pandaBodySprite);
+		     ActionManager.Instance.AddAction(bodySpin , pandaBodySprite);
+		     ActionManager.Instance.AddAction(headMove , pandaHeadSprite);
 		
 		     pandaBodySprite.Position = new PVector2(-105, 20);
 		     pandaHeadSprite.Position = new PVector2(-105, 20);
